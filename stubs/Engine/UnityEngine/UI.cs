@@ -1,0 +1,273 @@
+// Stand-in for the Unity engine's UI (UnityEngine.UI), events (UnityEngine.Events) and event system
+// (UnityEngine.EventSystems): data holders the scripts set and read, and events that call their listeners.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
+
+    public abstract class UnityEventBase
+    {
+        internal List<Delegate> listeners = new List<Delegate>();
+        public void RemoveAllListeners() { listeners.Clear(); }
+        public int GetPersistentEventCount() { return listeners.Count; }
+
+        internal UnityEventBase CloneRemapped(Func<Delegate, Delegate> remap)
+        {
+            var copy = (UnityEventBase)MemberwiseClone();
+            copy.listeners = listeners.Select(remap).ToList();
+            return copy;
+        }
+
+        protected void Fire(params object[] args) { foreach (var d in listeners.ToArray()) d.DynamicInvoke(args); }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) { listeners.Add(call); }
+        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
+        public void Invoke() { Fire(); }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
+        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
+        public void Invoke(T0 arg0) { Fire(arg0); }
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class UIBehaviour : MonoBehaviour { }
+
+    public class EventSystem : UIBehaviour
+    {
+        public static EventSystem current { get; set; }
+    }
+
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem) { }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public Vector2 position;
+        public GameObject pointerPress;
+    }
+
+    public interface IEventSystemHandler { }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+}
+
+namespace UnityEngine.UI
+{
+    public class Graphic : UIBehaviour
+    {
+        public virtual Color color { get; set; } = Color.white;
+        public bool raycastTarget = true;
+        public Material material;
+        public RectTransform rectTransform { get { return (RectTransform)transform; } }
+
+        public CanvasRenderer canvasRenderer
+        {
+            get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); }
+        }
+
+        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { canvasRenderer.SetAlpha(alpha); }
+        public void SetAllDirty() { }
+    }
+
+    public class MaskableGraphic : Graphic { }
+
+    public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
+
+    public class Text : MaskableGraphic
+    {
+        public virtual string text { get; set; } = "";
+        public int fontSize = 14;
+        public TextAnchor alignment;
+        public float preferredHeight { get { return fontSize * 1.2f * Math.Max(1, (text ?? "").Split('\n').Length); } }
+        public float preferredWidth { get { return fontSize * 0.6f * (text ?? "").Length; } }
+    }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
+        public Sprite sprite;
+        public Sprite overrideSprite { get { return sprite; } set { sprite = value; } }
+        public Type type;
+        public bool preserveAspect;
+        public float fillAmount = 1f;
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        public Texture texture;
+        public Rect uvRect = new Rect(0, 0, 1, 1);
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        public bool interactable = true;
+        public Graphic targetGraphic;
+    }
+
+    public class Button : Selectable
+    {
+        [Serializable] public class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick = new ButtonClickedEvent();
+    }
+
+    public class Toggle : Selectable
+    {
+        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
+        public ToggleEvent onValueChanged = new ToggleEvent();
+        public Graphic graphic;
+        ToggleGroup toggleGroup;
+        bool value;
+
+        public ToggleGroup group
+        {
+            get { return toggleGroup; }
+            set { toggleGroup = value; if (value != null && this.value) value.NotifyOn(this); }
+        }
+
+        public bool isOn
+        {
+            get { return value; }
+            set
+            {
+                if (this.value == value) return;
+                if (!value && toggleGroup != null && !toggleGroup.allowSwitchOff && toggleGroup.ActiveToggles().All(t => t == this)) return;
+                this.value = value;
+                if (value && toggleGroup != null) toggleGroup.NotifyOn(this);
+                onValueChanged.Invoke(value);
+            }
+        }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        public bool allowSwitchOff;
+
+        Toggle[] Members() { return Object.FindObjectsOfType<Toggle>().Concat(GameObject.all.SelectMany(g => g.GetComponents<Toggle>())).Distinct().Where(t => t.group == this).ToArray(); }
+
+        internal void NotifyOn(Toggle on)
+        {
+            foreach (var t in Members()) if (t != on && t.isOn) { allowSwitchOffOnce(t); }
+        }
+
+        void allowSwitchOffOnce(Toggle t)
+        {
+            bool keep = allowSwitchOff;
+            allowSwitchOff = true;
+            t.isOn = false;
+            allowSwitchOff = keep;
+        }
+
+        public IEnumerable<Toggle> ActiveToggles() { return Members().Where(t => t.isOn); }
+        public bool AnyTogglesOn() { return ActiveToggles().Any(); }
+        public void SetAllTogglesOff() { foreach (var t in ActiveToggles().ToArray()) allowSwitchOffOnce(t); }
+    }
+
+    public class InputField : Selectable
+    {
+        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
+        [Serializable] public class SubmitEvent : UnityEvent<string> { }
+        public enum ContentType { Standard = 0, Autocorrected = 1, IntegerNumber = 2, DecimalNumber = 3, Alphanumeric = 4, Name = 5, EmailAddress = 6, Password = 7, Pin = 8, Custom = 9 }
+
+        string value = "";
+        public OnChangeEvent onValueChanged = new OnChangeEvent();
+        public SubmitEvent onEndEdit = new SubmitEvent();
+        public Graphic placeholder;
+        public Text textComponent;
+        public int characterLimit;
+        public ContentType contentType;
+
+        public string text
+        {
+            get { return value; }
+            set { this.value = value ?? ""; if (textComponent != null) textComponent.text = this.value; onValueChanged.Invoke(this.value); }
+        }
+    }
+
+    public class ScrollRect : UIBehaviour
+    {
+        public RectTransform content;
+        public RectTransform viewport;
+        public bool horizontal, vertical = true;
+        public float verticalNormalizedPosition = 1f;
+        public float horizontalNormalizedPosition;
+        public Vector2 normalizedPosition { get { return new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); } set { horizontalNormalizedPosition = value.x; verticalNormalizedPosition = value.y; } }
+        public Vector2 velocity;
+        public void StopMovement() { velocity = Vector2.zero; }
+    }
+
+    public abstract class LayoutGroup : UIBehaviour
+    {
+        public RectOffset padding = new RectOffset();
+        public TextAnchor childAlignment;
+        public virtual void CalculateLayoutInputHorizontal() { }
+        public virtual void CalculateLayoutInputVertical() { }
+        public virtual void SetLayoutHorizontal() { }
+        public virtual void SetLayoutVertical() { }
+    }
+
+    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+    {
+        public float spacing;
+        public bool childControlHeight, childControlWidth, childForceExpandHeight, childForceExpandWidth;
+    }
+
+    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+    public class GridLayoutGroup : LayoutGroup { public Vector2 cellSize, spacing; }
+
+    public class ContentSizeFitter : UIBehaviour
+    {
+        public enum FitMode { Unconstrained = 0, MinSize = 1, PreferredSize = 2 }
+        public FitMode horizontalFit, verticalFit;
+    }
+
+    public class LayoutElement : UIBehaviour
+    {
+        public bool ignoreLayout;
+        public float minHeight = -1, minWidth = -1, preferredHeight = -1, preferredWidth = -1, flexibleHeight = -1, flexibleWidth = -1;
+    }
+
+    public class AspectRatioFitter : UIBehaviour
+    {
+        public enum AspectMode { None = 0, WidthControlsHeight = 1, HeightControlsWidth = 2, FitInParent = 3, EnvelopeParent = 4 }
+        public AspectMode aspectMode;
+        public float aspectRatio = 1f;
+    }
+
+    public class CanvasScaler : UIBehaviour
+    {
+        public enum ScaleMode { ConstantPixelSize = 0, ScaleWithScreenSize = 1, ConstantPhysicalSize = 2 }
+        public ScaleMode uiScaleMode;
+        public Vector2 referenceResolution = new Vector2(800, 600);
+        public float matchWidthOrHeight;
+    }
+
+    public class Mask : UIBehaviour { public bool showMaskGraphic = true; }
+
+    public static class LayoutRebuilder
+    {
+        public static void MarkLayoutForRebuild(RectTransform rect) { }
+        public static void ForceRebuildLayoutImmediate(RectTransform rect) { }
+    }
+}
