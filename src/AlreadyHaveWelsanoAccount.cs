@@ -102,7 +102,7 @@ public class AlreadyHaveWelsanoAccount : MonoBehaviour
                 PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("ERROR"), loginResponse.errors[0], this, true);
             }
 
-        }, retryOnFailed: true);
+        });
     }
     #endregion
 
@@ -208,7 +208,7 @@ public class AlreadyHaveWelsanoAccount : MonoBehaviour
             {
                 GameManager.instance.Response_ShowErrors("getAPI_FbRegisterUser", loginResponse);
             }
-        }, retryOnFailed: true);
+        });
     }
 
     private void LoginUserWithFB(string accToken, string fbID, string fbEmail, string fbUsername)

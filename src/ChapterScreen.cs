@@ -136,7 +136,7 @@ public class ChapterScreen : MonoBehaviour {
 
             initParamAutostartChapter = false;
             LoadingPanel.instance.EnableSplashBackground(true);
-        }, retryOnFailed: false);
+        });
     }
 
     public void MenuButtonClickEvent()
@@ -184,7 +184,7 @@ public class ChapterScreen : MonoBehaviour {
 
             currentChapterId = chapterData.session.avatar.chapter_id;
             StartChapter();
-        }, retryOnFailed : true);
+        });
     }
 
     private void StartChapter()

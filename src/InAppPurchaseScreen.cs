@@ -129,7 +129,7 @@ public class InAppPurchaseScreen : MonoBehaviour
 			//set in our spawner
 			SpawnBankData ();
 
-		}, interceptException: true, logging: false);
+		});
 	}
 
 	void SpawnBankData ()
@@ -354,7 +354,7 @@ public class InAppPurchaseScreen : MonoBehaviour
                                 // Hide firework
                                 this.fireworks.SetActive(false);
 
-                            }, showCancelButton: true, enableOkButton: true);
+                            }, true, true);
 
                         //analytics
                         ThirdParty.Analytics.AnalyticsManager.SharedInstance.TrackIAPEvent (rootObject.payload.purchase.price, rootObject.payload.purchase.currency, _productID);

@@ -16,6 +16,7 @@ using Security;
 
 using DG.Tweening;
 using Assets.Scripts.Helpers;
+using Assets.Scripts.Api;
 using poco;
 
 public class LanguageScreen : MonoBehaviour

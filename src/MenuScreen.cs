@@ -116,7 +116,7 @@ public class MenuScreen : MonoBehaviour
     public void BankClickEvent()
     {
         AudioManager.SharedInstance.PlayButtonClickedSound();
-        InAppPurchaseScreen.instance.OpenBankScreen();
+        InAppPurchaseScreen.instance.OpenBankScreen(false);
         rectTransform.anchoredPosition = hiddenPosition;
         EnableDisableObject(false);
         Invoke("DisableChapterScreenWithDelay", 0.5f); // Wait for tween

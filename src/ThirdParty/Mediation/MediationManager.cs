@@ -10,8 +10,6 @@ using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.Events;
 
-using Assets.Scripts.Utils;
-using Assets.Scripts.UI.Panels;
 
 using ThirdParty.Analytics;
 

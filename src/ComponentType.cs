@@ -1,0 +1,8 @@
+// The component a CustomizeUI colours.
+public enum ComponentType
+{
+    Image,
+    Text,
+    RawImage,
+    SpriteRenderer
+}
