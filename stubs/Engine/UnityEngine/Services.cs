@@ -204,8 +204,31 @@ namespace UnityEngine
             Error = (s, e) => e.ErrorContext.Handled = true,
         };
 
-        public static T FromJson<T>(string json) { return JsonConvert.DeserializeObject<T>(json, settings); }
-        public static object FromJson(string json, Type type) { return JsonConvert.DeserializeObject(json, type, settings); }
+        public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
+        public static object FromJson(string json, Type type) { return Fill(JsonConvert.DeserializeObject(json, type, settings), 0); }
+
+        // The engine's serializer never leaves a nested serializable object, list or array null.
+        static object Fill(object o, int depth)
+        {
+            if (o == null || depth > 10 || o is string || o.GetType().IsPrimitive) return o;
+            if (o is System.Collections.IList list) { foreach (var x in list) Fill(x, depth + 1); return o; }
+            for (var t = o.GetType(); t != null && t != typeof(object); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                {
+                    var ft = f.FieldType;
+                    var v = f.GetValue(o);
+                    if (v == null)
+                    {
+                        if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
+                        else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
+                        else if (ft.IsClass && ft != typeof(string) && ft.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null) v = Activator.CreateInstance(ft);
+                        else continue;
+                        f.SetValue(o, v);
+                    }
+                    if (!ft.IsValueType) Fill(v, depth + 1);
+                }
+            return o;
+        }
         public static void FromJsonOverwrite(string json, object target) { JsonConvert.PopulateObject(json, target, settings); }
         public static string ToJson(object obj) { return ToJson(obj, false); }
 
