@@ -215,6 +215,7 @@ namespace UnityEngine
     }
 
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+    public enum Space { World = 0, Self = 1 }
 
     public class Component : Object
     {
