@@ -1,6 +1,6 @@
 // Stand-in for DOTween (DG.Tweening) with its UI and Sprite modules: only the shortcuts, settings and Sequence
 // members the game's scripts call. Tweens run on the engine's frame loop (a hidden "[DOTween]" runner object made on
-// first use, made again after the scene was cleared), take their start values on their first frame, set their values
+// first use, made again once the scene was cleared), take their start values on their first frame, set their values
 // with the ease applied each frame and call OnComplete when done. A tween whose target was destroyed stops quietly.
 using System;
 using System.Collections.Generic;
@@ -279,9 +279,12 @@ namespace DG.Tweening
         static DOTweenComponent instance;
         readonly List<Tween> tweens = new List<Tween>();
 
+        // The runner is made again when it or its object is gone (the scene was cleared).
+        static bool Dead { get { return instance == null || instance.gameObject == null; } }
+
         internal static void Add(Tween t)
         {
-            if (instance == null)
+            if (Dead)
             {
                 var go = new GameObject("[DOTween]") { hideFlags = HideFlags.HideAndDontSave };
                 DontDestroyOnLoad(go);
@@ -290,7 +293,7 @@ namespace DG.Tweening
             instance.tweens.Add(t);
         }
 
-        internal static bool Remove(Tween t) { return instance != null && instance.tweens.Remove(t); }
+        internal static bool Remove(Tween t) { return !Dead && instance.tweens.Remove(t); }
 
         void Update()
         {
