@@ -448,6 +448,8 @@ namespace UnityEngine
             Loop.Register(mb);
             Call(mb, "Awake");
             if (mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy) Enable(mb);
+            // Like the engine, each behaviour hears OnApplicationPause(false) as it starts.
+            if (!mb.destroyed && Has(mb, "OnApplicationPause")) Call(mb, "OnApplicationPause", false);
         }
 
         internal static void Enable(MonoBehaviour mb)
