@@ -199,7 +199,9 @@ public class GameManager : MonoBehaviour
         gameData.ResetPersistentUser(true);
         FBManager.SharedInstance.LogoutUser();
         ActionEvents.LogoutPlayer();
-        SwitchTo(SceneType.splash);
+        // Several answers may tell it at once; the splash is started again only once.
+        if (currentScene != (int)SceneType.splash)
+            SwitchTo(SceneType.splash);
 
         if (response.failback != null && !string.IsNullOrEmpty(response.failback.message))
             ShowErrorMessage(LocalizationManager.SharedInstance.GetValueForKey("ALERT_ERRORS_TITLE"), response.failback.message);

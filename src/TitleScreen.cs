@@ -72,7 +72,8 @@ public class TitleScreen : MonoBehaviour
             LoginResponse.RootObject data = JsonUtility.FromJson<LoginResponse.RootObject>(response);
             if (GameManager.instance.getGameData().SetLoggedState(data))
             {
-                GameManager.instance.UpdateSessionAdsData(data.session.ads);
+                if (data.session != null)
+                    GameManager.instance.UpdateSessionAdsData(data.session.ads);
                 LoadingPanel.instance.EnableDisableObject(true, false);
                 LoadingPanel.instance.EnableSplashBackground(true);
                 GameManager.instance.SwitchTo(GameManager.SceneType.mainmenu);
