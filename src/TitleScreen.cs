@@ -59,7 +59,7 @@ public class TitleScreen : MonoBehaviour
 
         CSRequestHelper helper = new CSRequestHelper();
         helper.Uri = RestApi.getAPI_welsanoUserLogin();
-        helper.Method = "POST";
+        helper.Method = "PUT";
         helper.Headers = GameManager.instance.getGameData().buildAuthDict();
 
         LoginResponse.InputParams p = new LoginResponse.InputParams();

@@ -151,8 +151,6 @@ namespace GameServer
             On("POST", "users", false, c =>
             {
                 string email = c.Str("email"), password = c.Str("password");
-                if (string.IsNullOrEmpty(email) && string.IsNullOrEmpty(password))
-                    return SignIn(c, NewUser(c.Str("adId")), "Welcome!");
                 if (string.IsNullOrEmpty(email) || string.IsNullOrEmpty(password))
                     throw new Fail("E-mail and password are needed.");
                 if (ByEmail(email) != null) throw new Fail("This e-mail is already used by another account.");
@@ -166,6 +164,8 @@ namespace GameServer
 
             On("PUT", "users", false, c =>
             {
+                if (string.IsNullOrEmpty(c.Str("email")) && string.IsNullOrEmpty(c.Str("password")))
+                    return SignIn(c, NewUser(c.Str("adId")), "Welcome!");
                 User u = ByEmail(c.Str("email") ?? "");
                 if (u == null) throw new Fail("No account uses this e-mail.");
                 if (u.Password != c.Str("password")) throw new Fail("Wrong password.");

@@ -27,7 +27,7 @@ namespace Assets.Scripts.Api
         // GET (through AssetCache)
         public static string getAPI_downloadLocalization() { return Url("localization/" + Utils.GetLocaleCode()); }
 
-        // PUT signs in, POST signs up (a POST without e-mail and password makes a guest)
+        // PUT signs in (without e-mail and password, as a guest), POST signs up
         public static string getAPI_welsanoUserLogin() { return Url("users"); }
         // PUT
         public static string getAPI_FbLoginUser() { return Url("users/facebook"); }

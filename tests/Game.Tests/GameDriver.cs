@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Player;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    // Builds the Player's scene against one server stand-in on a free loopback port, and drives the game
+    // with the Player's commands, running the frame loop fast.
+    public class GameDriver
+    {
+        static GameServer.Server server;
+        public readonly List<string> Log = new List<string>();
+        public readonly string DataDir;
+
+        public GameDriver(bool boot = true)
+        {
+            if (server == null) { server = new GameServer.Server(0); server.Start(); }
+            DataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Application.logMessageReceived += (msg, stack, type) => Log.Add(msg);
+            if (boot) Start();
+        }
+
+        public void Start()
+        {
+            SceneBuilder.Build(DataDir, "http://127.0.0.1:" + server.Port + "/");
+            Run(6f);
+        }
+
+        public void Run(float seconds) { Commands.Wait(seconds); }
+
+        /// <summary>Runs a Player command, then lets two seconds of game time pass.</summary>
+        public string Do(string command)
+        {
+            string output = Commands.Run(command);
+            Run(2f);
+            return output;
+        }
+
+        public string Screen { get { return Commands.Screen(); } }
+    }
+}
