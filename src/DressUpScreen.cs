@@ -181,12 +181,13 @@ namespace Assets.Scripts.DressUp
 
         private void RefreshItems()
         {
-            foreach (DressUpItem view in itemViews)
-            {
-                DressUpItemsAllShop.Item current;
-                bool isWorn = worn.TryGetValue(view.item.item_category_id, out current) && current.id == view.item.id;
-                view.Refresh(IsOwned(view.item), isWorn);
-            }
+            foreach (DressUpItem view in itemViews) view.Refresh(IsOwned(view.item), IsWorn(view.item));
+        }
+
+        private bool IsWorn(DressUpItemsAllShop.Item item)
+        {
+            DressUpItemsAllShop.Item current;
+            return worn.TryGetValue(item.item_category_id, out current) && current.id == item.id;
         }
 
         private bool IsOwned(DressUpItemsAllShop.Item item)
@@ -204,8 +205,7 @@ namespace Assets.Scripts.DressUp
                 return;
             }
 
-            DressUpItemsAllShop.Item current;
-            if (worn.TryGetValue(item.item_category_id, out current) && current.id == item.id)
+            if (IsWorn(item))
                 worn.Remove(item.item_category_id);
             else
                 worn[item.item_category_id] = item;
@@ -296,10 +296,7 @@ namespace Assets.Scripts.DressUp
             {
                 T data = JsonUtility.FromJson<T>(response);
 
-                if (GameManager.instance.Response_IsLoggedOut(data))
-                {
-                    return;
-                }
+                if (GameManager.instance.Response_IsLoggedOut(data)) return;
                 if (GameManager.instance.Response_HasErrors(data))
                 {
                     GameManager.instance.Response_ShowErrors(apiName, data, true);
