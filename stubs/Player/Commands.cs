@@ -106,7 +106,7 @@ namespace Player
             var canvas = GameObject.FindWithTag("UICanvas");
             var roots = new List<GameObject>();
             if (canvas != null) roots.Add(canvas);
-            foreach (var c in Object.FindObjectsOfType<MonoBehaviour>())
+            foreach (var c in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
                 if (c.transform.parent == null && !roots.Contains(c.gameObject)) roots.Add(c.gameObject);
             return roots.SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).Distinct();
         }

@@ -21,7 +21,7 @@ namespace Player
         {
             { "GamePlayPhoneSMS.objAnswers", 5 }, { "GamePlayPhoneSMS.objSeparators", 5 }, { "GamePlayPhoneSMS.objAnswersText", 5 },
             { "GamePlayScreen.answerObj", 8 }, { "GamePlayScreen.answerObjText", 8 },
-            { "GameSceneView.imgCharacter", 10 }, { "PopupScreen.btnYesOkay", 2 }, { "DisplayChapter.imgChapters", 1 },
+            { "GameSceneView.imgCharacter", 10 }, { "GameSceneWeather.snow", 1 }, { "GameSceneWeather.rain", 1 }, { "PopupScreen.btnYesOkay", 2 }, { "DisplayChapter.imgChapters", 1 },
         };
 
         // Prefab fields (assets, not scene objects) and the component each prefab carries.
@@ -36,15 +36,39 @@ namespace Player
             { "Loader.soundManager", "" },
         };
 
+        // What the scene holds beside a field's own component: other components on its object ("X"), on containers
+        // above it ("^X", "^^X"; "^" alone is a plain container), N nested children ("+N"), or the field on another
+        // field's object ("@field").
+        static readonly Dictionary<string, string> Extras = new Dictionary<string, string>
+        {
+            { "DisplayInApp", "Image CustomizeUI" }, { "DisplayInApp.btnPurchase", "Image CustomizeUI" }, { "DisplayInApp.imgBanner", "CustomizeUI" },
+            { "DisplayInApp.txtName", "CustomizeUI" }, { "DisplayInApp.txtAmount", "CustomizeUI" }, { "DisplayInApp.txtPurchaseAmount", "CustomizeUI" },
+            { "DisplayInApp.txtBanner", "CustomizeUI" }, { "DisplayInApp.txtBtnPurchase", "CustomizeUI" }, { "DisplayFAQQuestion.txtDescription", "CustomizeUI" },
+            { "ChapterScreen.logo", "AspectRatioFitter" }, { "SignupWelsanoAccount.imgLogo", "AspectRatioFitter" },
+            { "AlreadyHaveWelsanoAccount.imgLogo", "AspectRatioFitter" }, { "FreeApScreen.calendarBg", "AspectRatioFitter" },
+            { "ChapterScreen.chapterObjectParent", "VerticalLayoutGroup ^VerticalLayoutGroup ^^ScrollRectEx" },
+            { "DisplaySeason.chapterObjectParent", "^ScrollRectEx" }, { "ChapterScreen.chestAnimation", "+2" },
+            { "GamePlayPhoneSMS.container", "VerticalLayoutGroup" }, { "GamePlayPhoneSMS.containerAll", "VerticalLayoutGroup" },
+            { "GamePlayScreen.mePanelText", "^VerticalLayoutGroup" }, { "GamePlayScreen.mePanelThoughtsText", "^VerticalLayoutGroup" },
+            { "GamePlayScreen.textNPCMiddleTextTyper", "@textNPCMiddle" }, { "GamePlayScreen.textNarrativeTextTyper", "@textNarrative" },
+            { "GamePlayScreen.mePanelTextTyper", "@mePanelText" }, { "GamePlayScreen.mePanelThoughtsTextTyper", "@mePanelThoughtsText" },
+            { "GameSceneView.imgCharacter", "SpriteRenderer" }, { "GameSceneView.imgBackground", "SpriteRenderer" },
+            { "GameSceneView.imgBackgroundBlurred", "SpriteRenderer" },
+            { "NativeAdViewAdmob.adChoicesLogo", "RawImage BoxCollider" }, { "NativeAdViewAdmob.iconTexture", "RawImage BoxCollider" },
+            { "NativeAdViewAdmob.callToActionText", "Text BoxCollider" }, { "NativeAdViewAdmob.headlineText", "Text BoxCollider" },
+            { "NativeAdViewAdmob.bodyText", "Text BoxCollider" },
+        };
+
         // The prefabs the Spawner keeps a cache of, with their component.
         static readonly string[][] Spawned =
         {
             new[] { "SeasonData", "DisplaySeason" }, new[] { "Chapter", "DisplayChapter" }, new[] { "InApp", "DisplayInApp" },
             new[] { "Lang1", "DisplayLanguage" }, new[] { "FAQ", "DisplayFAQQuestion" }, new[] { "OurGame", "DisplayOurGame" },
-            new[] { "Picture", "DisplayPicture" }, new[] { "InGameAvatarElement", "" }, new[] { "InGameAvatarElement2", "" },
+            new[] { "Picture", "DisplayPicture" }, new[] { "InGameAvatarElement", "UnityEngine.UI.Image" }, new[] { "InGameAvatarElement2", "UnityEngine.SpriteRenderer" },
         };
 
         static Assembly game;
+        static List<Type> sceneTypes = new List<Type>();
         static Transform prefabRoot;
         static readonly Dictionary<Type, Component> singletons = new Dictionary<Type, Component>();
 
@@ -68,7 +92,8 @@ namespace Player
             Canvas.SetActive(false);
             Canvas.AddComponent<Canvas>();
             Canvas.AddComponent<CanvasScaler>();
-            foreach (var t in SceneTypes()) Singleton(t, Canvas.transform);
+            sceneTypes = SceneTypes().ToList();
+            foreach (var t in sceneTypes) Singleton(t, Canvas.transform);
 
             var spawnerGo = new GameObject("Spawner");
             spawnerGo.SetActive(false);
@@ -92,30 +117,35 @@ namespace Player
             foreach (var typer in Canvas.GetComponentsInChildren<TextTyper>(true))
                 typer.PrintCompleted.AddListener(gameplay.OnTypeTextCompleted);
 
-            // Scene load: every object wakes, then the screens hide until the game shows them.
+            // Scene load: every object wakes (the gameplay screen last: its Awake uses the other panels), then the
+            // screens hide until the game shows them.
+            gameplay.transform.SetAsLastSibling();
             Canvas.SetActive(true);
             foreach (var c in singletons.Values.ToArray())
-                if (c.transform.parent == Canvas.transform && HasMethod(c, "EnableDisableObject")) c.gameObject.SetActive(false);
+                if (c.transform.parent == Canvas.transform && (HasMethod(c, "EnableDisableObject") || HasMethod(c, "EnableDisable"))) c.gameObject.SetActive(false);
             spawnerGo.SetActive(true);
             loaderGo.SetActive(true);
         }
 
         static bool HasMethod(Component c, string name) { return c.GetType().GetMethod(name) != null; }
 
+        // Services that make their own object on first use, or that GameManager adds to itself.
+        static readonly string[] SelfMade = { "GameManager", "AssetCache", "AudioManager", "LocalizationManager", "OneSignalManager", "AdjustManager",
+            "FBAnalyticsManager", "AnalyticsManager", "FBManager", "MediationManager", "IAPManager" };
+
         // Screens and panels: the game's behaviours with a static instance field of their own type.
         static IEnumerable<Type> SceneTypes()
         {
-            return game.GetTypes().Where(t => typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(GameManager)
-                && t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Any(f => f.FieldType == t && f.Name.ToLower().Contains("instance"))
-                && t.GetProperty("SharedInstance", BindingFlags.Static | BindingFlags.Public) == null)
-                .OrderBy(t => t == typeof(GamePlayScreen) ? 0 : 1).ThenBy(t => t.Name);
+            return game.GetTypes().Where(t => typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !SelfMade.Contains(t.Name)
+                && t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Any(f => f.FieldType == t && f.Name.ToLower().Contains("instance")))
+                .OrderBy(t => t == typeof(GamePlayScreen) ? 1 : 0).ThenBy(t => t.Name);
         }
 
         static Component Singleton(Type t, Transform parent)
         {
             if (singletons.TryGetValue(t, out var c)) return c;
             var go = new GameObject(t.Name);
-            go.transform.SetParent(parent, false);
+            go.transform.SetParent(Canvas.transform, false);
             c = go.AddComponent(t);
             singletons[t] = c;
             Fill(c, 0);
@@ -126,9 +156,40 @@ namespace Player
         {
             var go = new GameObject(name);
             go.transform.SetParent(prefabRoot, false);
-            var type = string.IsNullOrEmpty(component) ? null : game.GetType(component) ?? typeof(Object).Assembly.GetType(component);
-            if (type != null) Fill(go.AddComponent(type), 0);
+            var type = FindType(component);
+            if (type == null) return go;
+            var c = go.AddComponent(type);
+            if (Extras.TryGetValue(type.Name, out var extra)) AddExtras(go, extra);
+            if (type.Assembly == game) Fill(c, 0);
             return go;
+        }
+
+        static Type FindType(string name)
+        {
+            if (string.IsNullOrEmpty(name)) return null;
+            return game.GetType(name) ?? typeof(Object).Assembly.GetType(name) ?? game.GetTypes().FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t))
+                ?? typeof(Object).Assembly.GetTypes().FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t));
+        }
+
+        static void AddExtras(GameObject go, string spec)
+        {
+            foreach (var token in spec.Split(' ').Where(x => x.Length > 0 && x[0] != '^' && x[0] != '@'))
+            {
+                if (token[0] == '+')
+                {
+                    var p = go.transform;
+                    for (int i = 0; i < int.Parse(token.Substring(1)); i++) p = Container(p, go.name + "Child" + i, true);
+                    continue;
+                }
+                var t = FindType(token);
+                if (go.GetComponent(t) == null) go.AddComponent(t);
+            }
+            // A CustomizeUI colours the graphic its object holds.
+            var css = go.GetComponent<CustomizeUI>();
+            if (css != null)
+                typeof(CustomizeUI).GetField("componentType", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(css,
+                    go.GetComponent<Text>() != null ? ComponentType.Text : go.GetComponent<RawImage>() != null ? ComponentType.RawImage
+                    : go.GetComponent<SpriteRenderer>() != null ? ComponentType.SpriteRenderer : ComponentType.Image);
         }
 
         static bool Serialized(FieldInfo f)
@@ -148,19 +209,47 @@ namespace Player
                     if (v is Object o ? o : v != null && !(v is Array a && a.Length == 0)) continue;
                     string key = owner.Name + "." + f.Name;
                     if (Prefabs.TryGetValue(key, out var comp)) { f.SetValue(c, Prefab(f.Name, comp)); continue; }
+                    Extras.TryGetValue(key, out var extra);
                     var ft = f.FieldType;
                     if (ft.IsArray)
                     {
                         ArraySizes.TryGetValue(key, out var n);
                         var arr = Array.CreateInstance(ft.GetElementType(), n);
-                        for (int i = 0; i < n; i++) arr.SetValue(Make(ft.GetElementType(), c.transform, f.Name + i, depth), i);
+                        var holder = Container(c.transform, f.Name, n > 0 && typeof(Object).IsAssignableFrom(ft.GetElementType()));
+                        for (int i = 0; i < n; i++) arr.SetValue(Make(ft.GetElementType(), holder, f.Name + i, depth, extra), i);
                         f.SetValue(c, arr);
+                        continue;
                     }
-                    else { var m = Make(ft, c.transform, f.Name, depth); if (m != null) f.SetValue(c, m); }
+                    var place = c.transform;
+                    if (extra != null && extra.StartsWith("@"))
+                    {
+                        var other = owner.GetField(extra.Substring(1)).GetValue(c) as Component;
+                        var m = other.GetComponent(ft) ?? other.gameObject.AddComponent(ft);
+                        f.SetValue(c, m);
+                        continue;
+                    }
+                    // Each field's object sits in a container of its own, as the code walks to its parent now and then.
+                    int levels = extra == null ? 1 : Math.Max(1, extra.Split(' ').Max(x => x.TakeWhile(ch => ch == '^').Count()));
+                    bool sceneObject = (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)) && !ft.IsAbstract && !sceneTypes.Contains(ft);
+                    for (int l = sceneObject ? levels : 0; l > 0; l--)
+                    {
+                        place = Container(place, f.Name + "Parent" + l, true);
+                        if (extra != null) AddExtras(place.gameObject, string.Join(" ", extra.Split(' ').Where(x => x.TakeWhile(ch => ch == '^').Count() == l).Select(x => x.TrimStart('^'))));
+                    }
+                    var made = Make(ft, place, f.Name, depth, extra);
+                    if (made != null) f.SetValue(c, made);
                 }
         }
 
-        static object Make(Type ft, Transform parent, string name, int depth)
+        static Transform Container(Transform parent, string name, bool make)
+        {
+            if (!make) return parent;
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go.transform;
+        }
+
+        static object Make(Type ft, Transform parent, string name, int depth, string extra)
         {
             if (ft == typeof(Sprite)) return Blank(name);
             if (ft == typeof(Texture2D) || ft == typeof(Texture)) return Blank(name).texture;
@@ -170,14 +259,16 @@ namespace Player
             if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
             if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft)) return null;
             if (ft == typeof(MonoBehaviour) || ft == typeof(Component) || ft == typeof(Behaviour) || ft.IsAbstract) return null;
-            if (ft.Assembly == game && SceneTypes().Contains(ft)) return Singleton(ft, parent);
+            if (sceneTypes.Contains(ft)) return Singleton(ft, parent);
             if (depth > 3) return null;
             var go = new GameObject(name);
             go.transform.SetParent(parent, false);
+            Component comp = null;
+            if (ft != typeof(GameObject) && !typeof(Transform).IsAssignableFrom(ft)) comp = go.AddComponent(ft);
+            if (extra != null) AddExtras(go, extra);
+            if (comp != null && ft.Assembly == game) Fill(comp, depth + 1);
             if (ft == typeof(GameObject)) return go;
             if (typeof(Transform).IsAssignableFrom(ft)) return go.transform;
-            var comp = go.AddComponent(ft);
-            if (ft.Assembly == game) Fill(comp, depth + 1);
             return comp;
         }
 
