@@ -1,10 +1,10 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Net.Http;
-using System.Threading.Tasks;
 using Newtonsoft.Json;
 using UnityEngine;
+using UnityEngine.Networking;
 
 /// <summary>
 /// Downloads images, sounds and files the server names into Application.persistentDataPath and
@@ -14,8 +14,6 @@ using UnityEngine;
 public class AssetCache : MonoBehaviour
 {
     public static AssetCache instance;
-
-    private static readonly HttpClient http = new HttpClient();
 
     // Key -> local file name, for the keys whose asset gave forceLocalFileName.
     private readonly Dictionary<string, string> localNames = new Dictionary<string, string>();
@@ -44,7 +42,7 @@ public class AssetCache : MonoBehaviour
 
         if (set.count == 0)
         {
-            Loop.Post(() => { if (done != null) done(true); });
+            if (done != null) done(true);
             return;
         }
 
@@ -58,10 +56,10 @@ public class AssetCache : MonoBehaviour
             string path = PathFor(key);
             if (File.Exists(path) && !asset.isExpirable)
             {
-                Loop.Post(() => Consumed(set, key, true));
+                StartCoroutine(Cached(set, key));
                 continue;
             }
-            Download(asset.srcUrl, path).ContinueWith(t => Loop.Post(() => Consumed(set, key, t.Result)));
+            StartCoroutine(Download(asset.srcUrl, path, ok => Consumed(set, key, ok)));
         }
     }
 
@@ -74,22 +72,27 @@ public class AssetCache : MonoBehaviour
         EnqueueResAndWait(assets, done);
     }
 
-    private static async Task<bool> Download(string url, string path)
+    private IEnumerator Cached(ActionSet set, string key)
     {
-        try
+        yield return null;
+        Consumed(set, key, true);
+    }
+
+    private IEnumerator Download(string url, string path, Action<bool> done)
+    {
+        UnityWebRequest request = UnityWebRequest.Get(url);
+        yield return request.SendWebRequest();
+        bool ok = !request.isNetworkError && !request.isHttpError;
+        if (ok)
         {
-            byte[] data = await http.GetByteArrayAsync(url);
             Directory.CreateDirectory(CacheFolder);
-            string tmp = path + "." + Guid.NewGuid().ToString("N") + ".part";
-            await File.WriteAllBytesAsync(tmp, data);
-            File.Move(tmp, path, true);
-            return true;
+            File.WriteAllBytes(path, request.downloadHandler.data);
         }
-        catch (Exception e)
+        else
         {
-            Debug.Log("AssetCache: " + url + " failed: " + e.Message);
-            return false;
+            Debug.Log("AssetCache: " + url + " failed: " + request.error);
         }
+        done(ok);
     }
 
     private void Consumed(ActionSet set, string key, bool ok)

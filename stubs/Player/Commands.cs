@@ -13,13 +13,15 @@ namespace Player
 {
     public static class Commands
     {
-        /// <summary>Lets game time pass; realTime sleeps as the frames go (the Player), else it runs fast (tests).</summary>
+        /// <summary>Lets game time pass: fast, holding the clock while a web request is under way (the tests);
+        /// the Player sets it to real speed.</summary>
         public static Action<float> Wait = seconds =>
         {
             for (float t = 0; t < seconds; t += 0.05f)
             {
+                var until = DateTime.UtcNow.AddSeconds(10);
+                while (Loop.Pending > 0 && DateTime.UtcNow < until) System.Threading.Thread.Sleep(1);
                 Loop.Step(0.05f);
-                System.Threading.Thread.Sleep(1);
             }
         };
 

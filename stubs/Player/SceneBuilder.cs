@@ -78,6 +78,7 @@ namespace Player
         public static void Build(string dataDir, string apiUrl)
         {
             Loop.Reset();
+            FreshStatics();
             singletons.Clear();
             Directory.CreateDirectory(dataDir);
             Application.persistentDataPath = dataDir;
@@ -125,6 +126,22 @@ namespace Player
                 if (c.transform.parent == Canvas.transform && (HasMethod(c, "EnableDisableObject") || HasMethod(c, "EnableDisable"))) c.gameObject.SetActive(false);
             spawnerGo.SetActive(true);
             loaderGo.SetActive(true);
+        }
+
+        // A new scene starts as a new process would: the game's and the SDK stand-ins' static state (instances,
+        // event handlers, caches) goes back to its first value; the engine's own state is reset by Loop.Reset.
+        static void FreshStatics()
+        {
+            var engine = typeof(Object).Assembly;
+            var types = typeof(GameManager).Assembly.GetTypes().Concat(engine.GetTypes().Where(t => t.Namespace != null
+                && !t.Namespace.StartsWith("UnityEngine") && !t.Namespace.StartsWith("DG") && t.Namespace != "RSG" && t.Namespace != "Proyecto26"))
+                .Concat(engine.GetTypes().Where(t => t.Namespace == "UnityEngine.Purchasing"));
+            foreach (var t in types.Where(t => !t.ContainsGenericParameters))
+            {
+                foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsInitOnly && !f.IsLiteral) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                t.TypeInitializer?.Invoke(null, null);
+            }
         }
 
         static bool HasMethod(Component c, string name) { return c.GetType().GetMethod(name) != null; }

@@ -48,6 +48,7 @@ namespace Proyecto26
 
         public static void Request(RequestHelper options, Action<RequestException, ResponseHelper> callback)
         {
+            Loop.BeginWork();
             Task.Run(() => Send(options, callback));
         }
 
@@ -103,6 +104,7 @@ namespace Proyecto26
                 error = new RequestException(e.Message, 0, "");
             }
             Loop.Post(() => callback(error, response));
+            Loop.EndWork();
         }
     }
 }

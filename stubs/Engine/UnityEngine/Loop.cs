@@ -84,6 +84,13 @@ namespace UnityEngine
         static readonly List<KeyValuePair<float, Action>> timers = new List<KeyValuePair<float, Action>>();
         static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
 
+        static int pending;
+
+        /// <summary>How many web requests are under way (the tests wait for them before moving the clock on).</summary>
+        public static int Pending { get { return System.Threading.Volatile.Read(ref pending); } }
+        internal static void BeginWork() { System.Threading.Interlocked.Increment(ref pending); }
+        internal static void EndWork() { System.Threading.Interlocked.Decrement(ref pending); }
+
         /// <summary>Queues an action from any thread; the next frame runs it on the main thread.</summary>
         public static void Post(Action action) { posted.Enqueue(action); }
 
