@@ -75,7 +75,6 @@ public class GameManager : MonoBehaviour
         MediationManager.SharedInstance.RequestInterstitialLoad();
         MediationManager.SharedInstance.RequestRewardedVideoLoad();
         AnalyticsManager.SharedInstance.Init();
-        FBManager.SharedInstance.Init();
         OneSignalManager.SharedInstance.Init();
     }
 
