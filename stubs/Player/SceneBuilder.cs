@@ -34,6 +34,8 @@ namespace Player
             { "GamePlayPhoneSMS.outcomingSMSView", "SMSView" },
             { "Loader.gameManager", "GameManager" },
             { "Loader.soundManager", "" },
+            { "DressUpScreen.categoryPrefab", "DressUpCategory" },
+            { "DressUpScreen.itemPrefab", "DressUpItem" },
         };
 
         // What the scene holds beside a field's own component: other components on its object ("X"), on containers
@@ -225,7 +227,7 @@ namespace Player
                     var v = f.GetValue(c);
                     if (v is Object o ? o : v != null && !(v is Array a && a.Length == 0)) continue;
                     string key = owner.Name + "." + f.Name;
-                    if (Prefabs.TryGetValue(key, out var comp)) { f.SetValue(c, Prefab(f.Name, comp)); continue; }
+                    if (Prefabs.TryGetValue(key, out var comp)) { var pf = Prefab(f.Name, comp); f.SetValue(c, f.FieldType == typeof(GameObject) ? pf : pf.GetComponent(f.FieldType)); continue; }
                     Extras.TryGetValue(key, out var extra);
                     var ft = f.FieldType;
                     if (ft.IsArray)
