@@ -13,6 +13,10 @@ namespace GameServer
         private JArray chapters;
         private int lastPurchaseId;
 
+        /// <summary>A switch for tests: when set, the big configuration asks for an update to this version.</summary>
+        public static string UpdateRequired;
+        public static bool UpdateForce;
+
         private void LoadData()
         {
             config = Load("config.json");
@@ -40,7 +44,14 @@ namespace GameServer
 
         private void AddContentRoutes()
         {
-            On("GET", "config", false, c => config);
+            On("GET", "config", false, c =>
+            {
+                if (UpdateRequired == null) return config;
+                var answer = (JObject)config.DeepClone();
+                answer["game"]["updateRequired"] = UpdateRequired;
+                answer["game"]["updateForce"] = UpdateForce ? "true" : "false";
+                return answer;
+            });
 
             On("GET", "support/faq", false, c => faq);
             On("POST", "support/contact", false, c => Message(c, "contact"));
