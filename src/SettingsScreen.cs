@@ -37,7 +37,7 @@ public class SettingsScreen : MonoBehaviour {
         if (value) {
             OpenSettingsScreen();
         } else {
-            rectTransform.DOAnchorPosY(0, 0.3f).SetEase(Ease.InQuad);
+            rectTransform.DOAnchorPosY(hiddenPosition.y, 0.3f).SetEase(Ease.InQuad);
             Invoke("WaitAndDisable", 0.45f);
         }
     }

@@ -104,6 +104,7 @@ namespace Game.Tests
             Assert.DoesNotContain("RateUs", game.Screen);
             RatePromptShownDaysAgo(8);
             game.Start();
+            Assert.Contains("RateUs", game.Screen);
             game.Do("tap RateUs.OnCancelClickEvent");
 
             RatePromptShownDaysAgo(15);
