@@ -130,6 +130,10 @@ namespace Player
 
         // A new scene starts as a new process would: the game's and the SDK stand-ins' static state (instances,
         // event handlers, caches) goes back to its first value; the engine's own state is reset by Loop.Reset.
+        // A type initializer runs once a process, so the first values of plain fields (numbers, colours, strings) are
+        // kept from the first scene; other fields go back to null.
+        static readonly Dictionary<FieldInfo, object> firstValues = new Dictionary<FieldInfo, object>();
+
         static void FreshStatics()
         {
             var engine = typeof(Object).Assembly;
@@ -139,8 +143,11 @@ namespace Player
             foreach (var t in types.Where(t => !t.ContainsGenericParameters))
             {
                 foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsInitOnly && !f.IsLiteral) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-                t.TypeInitializer?.Invoke(null, null);
+                {
+                    if (f.IsInitOnly || f.IsLiteral) continue;
+                    if (!firstValues.ContainsKey(f)) firstValues[f] = f.FieldType.IsValueType || f.FieldType == typeof(string) ? f.GetValue(null) : null;
+                    f.SetValue(null, firstValues[f]);
+                }
             }
         }
 
