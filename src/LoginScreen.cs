@@ -110,6 +110,7 @@ public class LoginScreen : MonoBehaviour
             }
             else
             {
+                LoadingPanel.instance.EnableDisableObject(false); LoadingPanel.instance.EnableSplashBackground(false);
                 if (data.errors != null && data.errors.Count > 0)
                 {
                     PopupScreen.instance.DisplayPopupClickEvent(
@@ -190,6 +191,7 @@ public class LoginScreen : MonoBehaviour
             }
             else
             {
+                LoadingPanel.instance.EnableDisableObject(false); LoadingPanel.instance.EnableSplashBackground(false);
                 // Error
                 if (GameManager.instance.Response_HasErrors(data))
                 {
