@@ -1,5 +1,6 @@
 // Stands in for the game's server: the big configuration, FAQ and support messages, promoted games, pictures and reports.
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -12,6 +13,9 @@ namespace GameServer
         private JObject config, story, bank, dressup, calendar, faq, games, pictures;
         private JArray chapters;
         private int lastPurchaseId;
+
+        /// <summary>What the game reported (purchase steps, ad shows, errors) as "address body", oldest first.</summary>
+        public readonly ConcurrentQueue<string> Reports = new ConcurrentQueue<string>();
 
         private void LoadData()
         {
@@ -65,18 +69,21 @@ namespace GameServer
                 if (!IapStates.Contains(c.Args[0])) throw new Fail("Unknown purchase state.");
                 int id = c.Args[0] == "init" ? ++lastPurchaseId : Int(c.Body?["purchase_id"]);
                 Console.WriteLine("[server] purchase " + id + " " + c.Args[0] + ": " + c.Str("product_id"));
+                Reports.Enqueue("reports/iap/" + c.Args[0] + " " + c.Text);
                 return new JObject { ["success"] = true, ["purchase_id"] = id };
             });
 
             On("POST", "reports/analytics", false, c =>
             {
                 Console.WriteLine("[server] ad shown: " + c.Text);
+                Reports.Enqueue("reports/analytics " + c.Text);
                 return new JObject { ["success"] = true };
             });
 
             On("POST", "reports/error", false, c =>
             {
                 Console.WriteLine("[server] error report: " + c.Text);
+                Reports.Enqueue("reports/error " + c.Text);
                 return new JObject { ["success"] = true };
             });
         }

@@ -42,5 +42,7 @@ namespace Game.Tests
         }
 
         public string Screen { get { return Commands.Screen(); } }
+
+        public GameServer.Server Server { get { return server; } }
     }
 }
