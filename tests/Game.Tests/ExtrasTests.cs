@@ -1,0 +1,91 @@
+using System.Linq;
+using Assets.Scripts.Api;
+using Assets.Scripts.Helpers;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Memories, the promote banner and the menu's links, push notifications, ads and what reaches the server.
+    public class ExtrasTests
+    {
+        static GameDriver SignedIn()
+        {
+            var game = new GameDriver();
+            game.Do("tap TitleScreen.PlayClickEvent");
+            return game;
+        }
+
+        [Fact]
+        public void MemoriesShowLockedAndUnlockedPicturesAndOneOpens()
+        {
+            var game = SignedIn();
+            game.Do("tap ChapterScreen.MenuButtonClickEvent");
+            game.Do("tap MenuScreen.MemoriesClickEvent");
+            var pictures = Object.FindObjectsOfType<DisplayPicture>().ToDictionary(p => p.txtName.text);
+            Assert.False(pictures["First day"].imgLock.gameObject.activeSelf);
+            Assert.True(pictures["Winter in the cafe"].imgLock.gameObject.activeSelf);
+            Assert.Equal(Color.black, pictures["Winter in the cafe"].imgGameBg.color);
+
+            game.Do("tap DisplayPicture.ImageViewClickEvent");
+            Assert.Equal("picture_ui_back_picture_first.png", PicturePageScreen.instance.imageView.sprite.texture.name);
+        }
+
+        [Fact]
+        public void PromoteBannerAndMenuLinksOpenTheirAddresses()
+        {
+            var game = SignedIn();
+            Assert.Contains("PromoteGame: PromoteGame\n  txtButtonName: \"Discover\"", game.Screen);
+            game.Do("tap PromoteGame.DicoverButtonClickEvent");
+            game.Do("tap ChapterScreen.MenuButtonClickEvent");
+            game.Do("tap MenuScreen.OurGamesClickEvent");
+            game.Do("tap ChapterScreen.MenuButtonClickEvent");
+            game.Do("tap MenuScreen.ActuLinkClickEvent");
+            Assert.Contains("OpenURL: https://store.example/android/space-story", game.Log);
+            Assert.Contains("OpenURL: https://play.google.com/store/apps/dev?id=DEVELOPER_ID", game.Log);
+            Assert.Contains("OpenURL: https://news.example/story-game", game.Log);
+        }
+
+        [Fact]
+        public void NotificationOpensItsPageOnlyForASignedInUser()
+        {
+            var game = new GameDriver();
+            game.Do("notify page=FREEPA");
+            Assert.DoesNotContain("FreeApScreen", game.Screen);
+
+            game.Do("tap TitleScreen.PlayClickEvent");
+            game.Do("notify page=FREEPA");
+            Assert.Contains("FreeApScreen", game.Screen);
+            game.Do("notify page=BANK");
+            Assert.Contains("InAppPurchaseScreen", game.Screen);
+            game.Do("notify page=DRESSUP");
+            Assert.Contains("DressUpScreen", game.Screen);
+        }
+
+        [Fact]
+        public void GameplayShowsTheBannerAndTheChapterStartIsAContentView()
+        {
+            var game = SignedIn();
+            game.Do("tap DisplayChapter.PlayButtonClickEvent");
+            game.Run(2f);
+            Assert.Contains("GamePlayScreen", game.Screen);
+            Assert.Contains(game.Log, l => l.StartsWith("AdMob: banner shown"));
+            Assert.Contains(game.Log, l => l.StartsWith("FB: app event fb_mobile_content_view") && l.Contains("\"chapter_start\""));
+        }
+
+        // No address the game calls fails against the stand-in, so the call goes to one it does not serve.
+        [Fact]
+        public void FailingCallIsReportedOnlyAfterItsRetries()
+        {
+            var game = new GameDriver();
+            string uri = RestApi.getAPI_BigConfiguration() + "/missing";
+            ClientServerManager.SendServerCall<string>(new CSRequestHelper { Uri = uri, Method = "GET" }, r => { }, false);
+            game.Run(1.5f);
+            Assert.DoesNotContain(game.Server.Reports, r => r.Contains(uri));
+            game.Run(2f);
+            Assert.Equal(2, game.Log.Count(l => l == "Retrying.. => " + uri));
+            Assert.Single(game.Server.Reports, r => r.StartsWith("reports/error URL: " + uri));
+            Assert.Contains("The connection failed. Try again?", game.Screen);
+        }
+    }
+}
