@@ -73,6 +73,18 @@ namespace Game.Tests
             Assert.Contains(game.Log, l => l.StartsWith("FB: app event fb_mobile_content_view") && l.Contains("\"chapter_start\""));
         }
 
+        // The server's interstitial order names chartboost first.
+        [Fact]
+        public void InterstitialFromTheServersOrderReachesTheAnalyticsAddress()
+        {
+            var game = SignedIn();
+            game.Do("notify page=FREEPA");
+            game.Do("tap FreeApScreen.CloseClickEvent");
+            Assert.Contains("Chartboost: interstitial shown at Default", game.Log);
+            Assert.Contains(game.Server.Reports, r => r.StartsWith("reports/analytics ")
+                && r.Contains("\"location\":\"Free PA Screen\",\"adType\":\"Interstitial\",\"adMediator\":\"chartboost\""));
+        }
+
         // No address the game calls fails against the stand-in, so the call goes to one it does not serve.
         [Fact]
         public void FailingCallIsReportedOnlyAfterItsRetries()

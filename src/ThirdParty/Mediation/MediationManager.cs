@@ -349,7 +349,7 @@ namespace ThirdParty.Mediation
                             AnalyticsManager.SharedInstance.TrackCustomServerEvent(userId, location, "Interstitial", "admob");
                         }
                         break;
-                    case "charstboost":
+                    case "chartboost":
                         if (mediationData.networks.chartboost.interstitial.limit > 0 &&
                             Chartboost.hasInterstitial(CBLocation.Default))
                         {
@@ -414,7 +414,7 @@ namespace ThirdParty.Mediation
                             AnalyticsManager.SharedInstance.TrackCustomServerEvent(userId, location, "Interstitial", "admob");
                         }
                         break;
-                    case "charstboost":
+                    case "chartboost":
                         if (Chartboost.hasInterstitial(CBLocation.Default))
                         {
                             Chartboost.showInterstitial(CBLocation.Default);
@@ -489,7 +489,7 @@ namespace ThirdParty.Mediation
                             AnalyticsManager.SharedInstance.TrackCustomServerEvent(userId, location, "RewardedVideo", "facebook");
                         }
                         break;
-                    case "charstboost":
+                    case "chartboost":
                         if (mediationData.networks.chartboost.rewardVideo.limit > 0 &&
                             Chartboost.hasRewardedVideo(CBLocation.Default))
                         {
@@ -557,7 +557,7 @@ namespace ThirdParty.Mediation
                             AnalyticsManager.SharedInstance.TrackCustomServerEvent(userId, location, "RewardedVideo", "facebook");
                         }
                         break;
-                    case "charstboost":
+                    case "chartboost":
                         if (Chartboost.hasRewardedVideo(CBLocation.Default))
                         {
                             Chartboost.showRewardedVideo(CBLocation.Default);
