@@ -127,6 +127,7 @@ namespace Player
             Canvas.SetActive(true);
             foreach (var c in singletons.Values.ToArray())
                 if (c.transform.parent == Canvas.transform && (HasMethod(c, "EnableDisableObject") || HasMethod(c, "EnableDisable"))) c.gameObject.SetActive(false);
+            foreach (var n in Nested) singletons[FindType(n.Key)].transform.SetParent(singletons[FindType(n.Value)].transform, false);
             spawnerGo.SetActive(true);
             loaderGo.SetActive(true);
         }
@@ -155,6 +156,12 @@ namespace Player
         }
 
         static bool HasMethod(Component c, string name) { return c.GetType().GetMethod(name) != null; }
+
+        // Panels that sit inside another screen (moved there once the scene has woken).
+        static readonly Dictionary<string, string> Nested = new Dictionary<string, string>
+        {
+            { "PromoteGame", "ChapterScreen" },
+        };
 
         // Services that make their own object on first use, or that GameManager adds to itself.
         static readonly string[] SelfMade = { "GameManager", "AssetCache", "AudioManager", "LocalizationManager", "OneSignalManager", "AdjustManager",

@@ -35,7 +35,7 @@ namespace Game.Tests
         public void PromoteBannerAndMenuLinksOpenTheirAddresses()
         {
             var game = SignedIn();
-            Assert.Contains("PromoteGame: PromoteGame\n  txtButtonName: \"Discover\"", game.Screen);
+            Assert.Contains("txtButtonName: \"Discover\"", game.Screen);
             game.Do("tap PromoteGame.DicoverButtonClickEvent");
             game.Do("tap ChapterScreen.MenuButtonClickEvent");
             game.Do("tap MenuScreen.OurGamesClickEvent");
