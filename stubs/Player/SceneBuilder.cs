@@ -57,6 +57,7 @@ namespace Player
             { "NativeAdViewAdmob.adChoicesLogo", "RawImage BoxCollider" }, { "NativeAdViewAdmob.iconTexture", "RawImage BoxCollider" },
             { "NativeAdViewAdmob.callToActionText", "Text BoxCollider" }, { "NativeAdViewAdmob.headlineText", "Text BoxCollider" },
             { "NativeAdViewAdmob.bodyText", "Text BoxCollider" },
+            { "FreeApScreen.txtCalendarRewardBonus", "^^" },
         };
 
         // The prefabs the Spawner keeps a cache of, with their component.
