@@ -494,7 +494,7 @@ public class FreeApScreen : MonoBehaviour
                 nativeAdGO.GetComponent<NativeAdView>().EnableDisableAdClicks(false);
             }
 
-            PopupScreen.instance.DisplayPopupClickEvent("RANDOM_CHEST_ERROR_TITLE", "RANDOM_CHEST_ERROR_BODY", this, true, true);
+            PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("RANDOM_CHEST_ERROR_TITLE", false), LocalizationManager.SharedInstance.GetValueForKey("RANDOM_CHEST_ERROR_BODY", false), this, true, true);
             return;
         }
 
