@@ -241,6 +241,7 @@ public class FreeApScreen : MonoBehaviour
     {
         LoadRandomChest();
         LoadCalendarChest();
+        LoadDailyReward();
     }
 
     void LoadChestImages()
