@@ -152,7 +152,7 @@ namespace ThirdParty.IAP
                 {
                     if (OnInAppPurchaseFailed != null)
                     {
-                        OnInAppPurchaseFailed(string.Format("BuyProduct FAIL. Not purchasing product, either is not found or is not available for purchase", productID), true);
+                        OnInAppPurchaseFailed(string.Format("BuyProduct FAIL. Not purchasing product '{0}', either is not found or is not available for purchase", productID), true);
                     }
                 }
             }
