@@ -60,6 +60,7 @@ namespace Player
             { "NativeAdViewAdmob.callToActionText", "Text BoxCollider" }, { "NativeAdViewAdmob.headlineText", "Text BoxCollider" },
             { "NativeAdViewAdmob.bodyText", "Text BoxCollider" },
             { "SupportSubScreen.btnSend", "Button" }, { "UpdatePopup.btnLater", "Button" },
+            { "FreeApScreen.txtCalendarRewardBonus", "^^" },
         };
 
         // The prefabs the Spawner keeps a cache of, with their component.
