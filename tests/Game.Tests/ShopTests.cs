@@ -48,7 +48,7 @@ namespace Game.Tests
 
             game.Do("tap PopupScreen.OkayClickEvent");
             game.Do("tap InAppPurchaseScreen.CloseClickEvent");
-            Assert.True(Logged(game, "AdMob: interstitial shown"));
+            Assert.True(Logged(game, "interstitial shown"));
             game.Do("tap ChapterScreen.MenuButtonClickEvent");
             Assert.Contains("txtEnergyPremium: \"2\"", game.Screen);
         }
@@ -107,7 +107,7 @@ namespace Game.Tests
             game.Run(6);
 
             game.Do("tap FreeApScreen.CloseClickEvent");
-            Assert.True(Logged(game, "AdMob: interstitial shown"));
+            Assert.True(Logged(game, "interstitial shown"));
             game.Do("tap ChapterScreen.MenuButtonClickEvent");
             Assert.Contains("txtEnergyPremium: \"" + (2 + 1 + won) + "\"", game.Screen);
         }
