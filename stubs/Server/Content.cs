@@ -61,7 +61,6 @@ namespace GameServer
             On("POST", "support/report", false, c => Message(c, "report"));
 
             On("GET", "games/promote", true, c => Promote());
-            On("GET", "games", false, c => new JObject { ["type"] = "games", ["items"] = games["items"] });
 
             On("GET", "pictures", true, c => new JObject
             {

@@ -91,8 +91,6 @@ namespace Assets.Scripts.Api
         // GET
         public static string getAPI_GetPromoteDetails() { return Url("games/promote"); }
         // GET
-        public static string getAPI_GetOurGames() { return Url("games"); }
-        // GET
         public static string getAPI_GetPictureList() { return Url("pictures"); }
 
         // GET
