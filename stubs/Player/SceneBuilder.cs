@@ -57,6 +57,7 @@ namespace Player
             { "NativeAdViewAdmob.adChoicesLogo", "RawImage BoxCollider" }, { "NativeAdViewAdmob.iconTexture", "RawImage BoxCollider" },
             { "NativeAdViewAdmob.callToActionText", "Text BoxCollider" }, { "NativeAdViewAdmob.headlineText", "Text BoxCollider" },
             { "NativeAdViewAdmob.bodyText", "Text BoxCollider" },
+            { "MyAccountScreen.mergeAccountSection", "Button" },
         };
 
         // The prefabs the Spawner keeps a cache of, with their component.
@@ -130,6 +131,8 @@ namespace Player
 
         // A new scene starts as a new process would: the game's and the SDK stand-ins' static state (instances,
         // event handlers, caches) goes back to its first value; the engine's own state is reset by Loop.Reset.
+        // The runtime runs a type initializer once only, so the first values are kept from the first scene.
+        static readonly Dictionary<FieldInfo, object> firstValues = new Dictionary<FieldInfo, object>();
         static void FreshStatics()
         {
             var engine = typeof(Object).Assembly;
@@ -139,8 +142,11 @@ namespace Player
             foreach (var t in types.Where(t => !t.ContainsGenericParameters))
             {
                 foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsInitOnly && !f.IsLiteral) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-                t.TypeInitializer?.Invoke(null, null);
+                    if (!f.IsInitOnly && !f.IsLiteral)
+                    {
+                        if (!firstValues.ContainsKey(f)) firstValues[f] = f.GetValue(null);
+                        f.SetValue(null, firstValues[f]);
+                    }
             }
         }
 
