@@ -69,7 +69,7 @@ namespace Player
                     .Where(x => x.Name == member).OrderByDescending(x => x.GetParameters().Length == (words.Length > 1 ? 1 : 0)).FirstOrDefault();
                 if (m == null) return "no method " + member + " on " + target.GetType().Name;
                 var ps = m.GetParameters();
-                var args = ps.Select((p, i) => i == 0 && words.Length > 1 ? Convert(words[1], p.ParameterType)
+                var args = ps.Select((p, i) => i == 0 && words.Length > 1 ? Convert(words[1], p.ParameterType, target)
                     : p.HasDefaultValue ? p.DefaultValue : p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray();
                 m.Invoke(target, args);
                 return "";
@@ -78,8 +78,10 @@ namespace Player
             catch (ArgumentException e) { return e.Message; }
         }
 
-        static object Convert(string s, Type t)
+        static object Convert(string s, Type t, Component target)
         {
+            // An object argument, as a button's onClick holds one: the target's field of that name.
+            if (typeof(UnityEngine.Object).IsAssignableFrom(t)) return target.GetType().GetField(s, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(target);
             if (t == typeof(bool)) return s == "on" || s == "true";
             if (t.IsEnum) return Enum.Parse(t, s);
             return System.Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
