@@ -24,6 +24,7 @@ public class MyAccountScreen : MonoBehaviour
     public Toggle deleteAccountThisGame;
     public Toggle deleteAccountAllGames;
     Vector2 hiddenPosition = new Vector2(0, -400);
+    float infoHeight = -1;
 
     void Awake()
     {
@@ -259,14 +260,15 @@ public class MyAccountScreen : MonoBehaviour
         {
             RectTransform rt = textMyInformation.transform.parent.GetComponent<RectTransform>();
             Vector2 V = rt.sizeDelta;
-            V.y += 50;
+            if (infoHeight < 0) infoHeight = V.y;
+            V.y = infoHeight + 50;
             rt.sizeDelta = V;
         }
     }
 	
 	public void UpdateUserName(InputField inputField)
     {
-        LoadingPanel.instance.EnableDisableObject(true, false);
+        LoadingPanel.instance.EnableDisableObject(inputField.text != string.Empty, false);
         if (inputField.text != string.Empty)
         {
             _UpdateUserName(inputField);

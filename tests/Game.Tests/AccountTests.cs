@@ -1,0 +1,169 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class AccountTests
+    {
+        // A new guest on the My account screen, opened from the settings.
+        static GameDriver MyAccount()
+        {
+            var game = new GameDriver();
+            game.Do("tap TitleScreen.PlayClickEvent");
+            game.Do("tap ChapterScreen.SettingsButtonClickEvent");
+            game.Do("tap SettingsScreen.MyAccountClickEvent");
+            return game;
+        }
+
+        static string SignUp(GameDriver game)
+        {
+            string email = Guid.NewGuid().ToString("N") + "@example.com";
+            game.Do("tap MyAccountScreen.DontHaveWelsanoClickEvent");
+            game.Do("set SignupWelsanoAccount.inputEmailAddress " + email);
+            game.Do("set SignupWelsanoAccount.inputPassword secret");
+            game.Do("tap SignupWelsanoAccount.SignUpWithWelsanoAccountClickEvent");
+            return email;
+        }
+
+        [Fact]
+        public void MyAccountShowsTheGuestTheSignUpSection()
+        {
+            var game = MyAccount();
+            Assert.Contains("textMyInformation: \"Avatar id: <b>1", game.Screen);
+            Assert.Contains("Version <b>1.0.0</b>", game.Screen);
+            Assert.Contains("mergeAccountSection", game.Screen);
+            Assert.DoesNotContain("E-mail", game.Screen);
+            Assert.DoesNotContain("deleteAccountAllGames", game.Screen);
+        }
+
+        [Fact]
+        public void UserNameIsFreeFirstThenCostsTheServersPrice()
+        {
+            var game = MyAccount();
+            foreach (string name in new[] { "Anna", "Bella", "Carla" })
+            {
+                game.Do("set MyAccountScreen.inputFieldUserName " + name);
+                game.Do("tap MyAccountScreen.UpdateUserName inputFieldUserName");
+            }
+            Assert.Contains("You do not have enough energy", game.Screen);
+            game.Do("tap PopupScreen.OkayClickEvent");
+            game.Do("tap MyAccountScreen.MenuButtonClickEvent");
+            Assert.Contains("txtEnergyPremium: \"0\"", game.Screen);
+            game.Do("tap MyAccountScreen.CloseClickEvent");
+            game.Do("tap ChapterScreen.SettingsButtonClickEvent");
+            Assert.Contains("My account <i>(Bella)</i>", game.Screen);
+        }
+
+        [Fact]
+        public void EmptyUserNameSendsNothingAndLeavesNoLoadingPanel()
+        {
+            var game = MyAccount();
+            game.Do("set MyAccountScreen.inputFieldUserName ");
+            game.Do("tap MyAccountScreen.UpdateUserName inputFieldUserName");
+            Assert.DoesNotContain("LoadingPanel", game.Screen);
+            Assert.DoesNotContain("PopupScreen", game.Screen);
+        }
+
+        [Fact]
+        public void SignUpWithEmail()
+        {
+            var game = MyAccount();
+            game.Do("tap MyAccountScreen.DontHaveWelsanoClickEvent");
+            game.Do("tap SignupWelsanoAccount.SignUpWithWelsanoAccountClickEvent");
+            Assert.Contains("Please type your e-mail and password.", game.Screen);
+            game.Do("tap PopupScreen.OkayClickEvent");
+
+            string email = SignUp(game);
+            Assert.Contains("E-mail: <b>" + email + "</b>", game.Screen);
+            Assert.Contains("deleteAccountAllGames", game.Screen);
+            Assert.DoesNotContain("mergeAccountSection", game.Screen);
+
+            var other = MyAccount();
+            other.Do("tap MyAccountScreen.DontHaveWelsanoClickEvent");
+            other.Do("set SignupWelsanoAccount.inputEmailAddress " + email);
+            other.Do("set SignupWelsanoAccount.inputPassword other");
+            other.Do("tap SignupWelsanoAccount.SignUpWithWelsanoAccountClickEvent");
+            Assert.Contains("This e-mail is already used by another account.", other.Screen);
+        }
+
+        [Fact]
+        public void SignUpWithFacebook()
+        {
+            var game = MyAccount();
+            game.Do("tap MyAccountScreen.DontHaveWelsanoClickEvent");
+            game.Do("tap SignupWelsanoAccount.SignUpWithFacebookClickEvent");
+            Assert.Contains("Your account is registered.", game.Screen);
+            Assert.Contains("\"Season 1\"", game.Screen);
+            game.Do("tap PopupScreen.OkayClickEvent");
+            game.Do("tap ChapterScreen.SettingsButtonClickEvent");
+            game.Do("tap SettingsScreen.MyAccountClickEvent");
+            Assert.Contains("E-mail: <b>fb.reader@example.com</b>", game.Screen);
+        }
+
+        [Fact]
+        public void AlreadyHaveAnAccountSignsInWithEmailOrFacebook()
+        {
+            string email = SignUp(MyAccount());
+
+            var game = MyAccount();
+            game.Do("tap MyAccountScreen.AlreadyWelsanoAccountClickEvent");
+            game.Do("set AlreadyHaveWelsanoAccount.inputEmailAddress " + email);
+            game.Do("set AlreadyHaveWelsanoAccount.inputPassword secret");
+            game.Do("tap AlreadyHaveWelsanoAccount.SignInWithWelsanoAccountClickEvent");
+            Assert.Contains("You are signed in.", game.Screen);
+            Assert.Contains("E-mail: <b>" + email + "</b>", game.Screen);
+
+            var fb = MyAccount();
+            fb.Do("tap MyAccountScreen.AlreadyWelsanoAccountClickEvent");
+            fb.Do("tap AlreadyHaveWelsanoAccount.LoginWithFacebookClickEvent");
+            Assert.DoesNotContain("AlreadyHaveWelsanoAccount", fb.Screen);
+            Assert.Contains("\"Season 1\"", fb.Screen);
+        }
+
+        [Fact]
+        public void DeleteAccountAfterTheWarningGoesBackToTheTitle()
+        {
+            foreach (bool allGames in new[] { false, true })
+            {
+                var game = MyAccount();
+                if (allGames) SignUp(game);
+                game.Do("tap MyAccountScreen.DeleteAccountClickEvent");
+                Assert.DoesNotContain("PopupScreen", game.Screen);
+                game.Do("set MyAccountScreen.deleteAccount" + (allGames ? "AllGames" : "ThisGame") + " on");
+                game.Do("tap MyAccountScreen.DeleteAccountClickEvent");
+                Assert.Contains("Your account and progress will be deleted.", game.Screen);
+                game.Do("tap PopupScreen.OkayClickEvent");
+                Assert.Contains("TitleScreen", game.Screen);
+                Assert.DoesNotContain("MyAccountScreen", game.Screen);
+            }
+        }
+
+        [Fact]
+        public void EscapeOnTheChapterListAsksThenSignsOut()
+        {
+            var game = new GameDriver();
+            game.Do("tap TitleScreen.PlayClickEvent");
+            game.Do("key Escape");
+            Assert.Contains("Do you want to sign out?", game.Screen);
+            game.Do("tap PopupScreen.OkayClickEvent");
+            game.Run(4f);
+            Assert.Contains("TitleScreen", game.Screen);
+            game.Start();
+            Assert.Contains("TitleScreen", game.Screen);
+        }
+
+        [Fact]
+        public void InfoBoxGrowsOnceForARegisteredUser()
+        {
+            var game = MyAccount();
+            SignUp(game);
+            var box = MyAccountScreen.instance.textMyInformation.transform.parent.GetComponent<RectTransform>();
+            float height = box.sizeDelta.y;
+            game.Do("tap MyAccountScreen.CloseClickEvent");
+            game.Do("tap ChapterScreen.SettingsButtonClickEvent");
+            game.Do("tap SettingsScreen.MyAccountClickEvent");
+            Assert.Equal(height, box.sizeDelta.y);
+        }
+    }
+}
