@@ -113,8 +113,9 @@ namespace UnityEngine
                 mb.started = true;
                 LifeCycle.Call(mb, "Start");
             }
-            foreach (var mb in behaviours.ToArray())
-                if (mb.started && mb.isActiveAndEnabled) CallIfPresent(mb, "Update");
+            // As in the engine, a behaviour enabled during this pass gets its first Update next frame.
+            foreach (var mb in behaviours.Where(b => b.started && b.isActiveAndEnabled).ToArray())
+                if (mb.isActiveAndEnabled) CallIfPresent(mb, "Update");
             RunInvokes();
             foreach (var c in coroutines.ToArray()) if (!c.endOfFrame) Advance(c);
             foreach (var mb in behaviours.ToArray())
