@@ -129,6 +129,8 @@ public class GameManager : MonoBehaviour
                 TitleScreen.instance.EnableDisableObject(true);
                 break;
             case (int)SceneType.mainmenu:
+                // The chapter list comes up with none of its child screens open.
+                ChapterScreen.isOpenChildObject = false;
                 ChapterScreen.instance.CustomInit(value);
                 break;
             case GameState.BUILD:

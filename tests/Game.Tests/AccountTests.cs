@@ -96,6 +96,9 @@ namespace Game.Tests
             Assert.Contains("Your account is registered.", game.Screen);
             Assert.Contains("\"Season 1\"", game.Screen);
             game.Do("tap PopupScreen.OkayClickEvent");
+            game.Do("key Escape");
+            Assert.Contains("Do you want to sign out?", game.Screen);
+            game.Do("tap PopupScreen.NoClickEvent");
             game.Do("tap ChapterScreen.SettingsButtonClickEvent");
             game.Do("tap SettingsScreen.MyAccountClickEvent");
             Assert.Contains("E-mail: <b>fb.reader@example.com</b>", game.Screen);
