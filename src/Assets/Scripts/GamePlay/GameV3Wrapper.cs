@@ -174,6 +174,7 @@ namespace Assets.Scripts.GamePlay
             texts.a8 = ti[7];
             texts.a9 = ti[8];
             texts.a10 = ti[9];
+            texts.a0 = null;
         }
 
         private GamePlayScreenState ParseExtraEvents(ChapterDataResponse.RootObject response, GamePlayScreenState currState)
