@@ -131,12 +131,12 @@ class GamePlayPhoneSMS : MonoBehaviour
               var r1 = JsonUtility.FromJson<ChapterSMSResponse.RootObject>(response);
               if (GameManager.instance.Response_IsLoggedOut(r1))
               {
+                  state_isWaitingForSMSHistory = false;
                   return;
               }
               if (GameManager.instance.Response_HasErrors(r1))
               {
                   GameManager.instance.Response_ShowErrors(nameof(RestApi.getAPI_chapterSMSList), r1, true);
-                  return;
               }
               UpdatePhoneMessagesFromServer(r1);
               state_isWaitingForSMSHistory = false;

@@ -217,9 +217,11 @@ namespace GameServer
                 return new JObject { ["npcs"] = AssetList(npcs), ["places"] = AssetList(places) };
             });
 
-            On("GET", "chapters/sms/(\\d+)", true, c => new JObject
+            On("GET", "chapters/sms/(\\d+)", true, c =>
             {
-                ["items"] = new JArray(c.User.Sms.Where(s => (string)s["npc_id"] == c.Args[0]))
+                if (!chapters.Any(ch => Steps((JObject)ch).Any(s => (string)s.SelectToken("plan.npc_id") == c.Args[0])))
+                    throw new Fail("Unknown character.");
+                return new JObject { ["items"] = new JArray(c.User.Sms.Where(s => (string)s["npc_id"] == c.Args[0])) };
             });
         }
 

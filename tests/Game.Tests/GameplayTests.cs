@@ -49,5 +49,19 @@ namespace Game.Tests
             s = Parse("{\"plan\":{\"modes\":[\"call\"]},\"events\":{\"chapter\":{\"state\":\"completed\",\"next\":2}}}");
             Assert.True(s.isCallMode && s.endOfChapter_Completed && s.endOfChapter_Next == 2);
         }
+
+        // The server answers an error for the SMS history of a character it does not know.
+        [Fact]
+        public void PhoneComesInWhenItsHistoryFails()
+        {
+            var game = new GameDriver();
+            game.Do("tap TitleScreen.PlayClickEvent");
+            game.Do("tap ChapterScreen.PlayButtonClickEvent");
+            GamePlayPhoneSMS.instance.ShowPhoneInAnim(99);
+            GamePlayScreen.instance.StartCoroutine(GamePlayPhoneSMS.instance.SetupMe("Alex", "Anyone there?"));
+            game.Run(3);
+            Assert.Contains("\"Unknown character.\"", game.Screen);
+            Assert.Contains("\"Anyone there?\"", game.Screen);
+        }
     }
 }
