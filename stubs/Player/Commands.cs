@@ -97,7 +97,8 @@ namespace Player
                 var v = f.GetValue(target);
                 if (v is InputField input) input.text = value;
                 else if (v is Toggle toggle) toggle.isOn = value == "on" || value == "true";
-                else return member + " is not an InputField or a Toggle";
+                else if (v is Text typed) typed.text = value; // the text an input field shows, which the code reads
+                else return member + " is not an InputField, a Toggle or a Text";
                 return "";
             }
             catch (ArgumentException e) { return e.Message; }

@@ -38,9 +38,10 @@ namespace Player
             { "DressUpScreen.itemPrefab", "DressUpItem" },
         };
 
-        // What the scene holds beside a field's own component: other components on its object ("X"), on containers
-        // above it ("^X", "^^X"; "^" alone is a plain container), N nested children ("+N"), or the field on another
-        // field's object ("@field").
+        // What the scene holds beside a field's own component: other components on its object ("X", "X X" for two),
+        // on containers above it ("^X", "^^X"; "^" alone is a plain container), N nested children ("+N"), the field on
+        // another field's object ("@field"), or its object inside another field's object (">field"; an array's
+        // elements each inside the element of the same index).
         static readonly Dictionary<string, string> Extras = new Dictionary<string, string>
         {
             { "DisplayInApp", "Image CustomizeUI" }, { "DisplayInApp.btnPurchase", "Image CustomizeUI" }, { "DisplayInApp.imgBanner", "CustomizeUI" },
@@ -51,7 +52,7 @@ namespace Player
             { "ChapterScreen.chapterObjectParent", "VerticalLayoutGroup ^VerticalLayoutGroup ^^ScrollRectEx" },
             { "DisplaySeason.chapterObjectParent", "^ScrollRectEx" }, { "ChapterScreen.chestAnimation", "+2" },
             { "GamePlayPhoneSMS.container", "VerticalLayoutGroup" }, { "GamePlayPhoneSMS.containerAll", "VerticalLayoutGroup" },
-            { "GamePlayScreen.mePanelText", "^VerticalLayoutGroup" }, { "GamePlayScreen.mePanelThoughtsText", "^VerticalLayoutGroup" },
+            { "GamePlayScreen.mePanelText", ">mePanel ^VerticalLayoutGroup" }, { "GamePlayScreen.mePanelThoughtsText", ">mePanelThoughts ^VerticalLayoutGroup" },
             { "GamePlayScreen.textNPCMiddleTextTyper", "@textNPCMiddle" }, { "GamePlayScreen.textNarrativeTextTyper", "@textNarrative" },
             { "GamePlayScreen.mePanelTextTyper", "@mePanelText" }, { "GamePlayScreen.mePanelThoughtsTextTyper", "@mePanelThoughtsText" },
             { "GameSceneView.imgCharacter", "SpriteRenderer" }, { "GameSceneView.imgBackground", "SpriteRenderer" },
@@ -59,6 +60,14 @@ namespace Player
             { "NativeAdViewAdmob.adChoicesLogo", "RawImage BoxCollider" }, { "NativeAdViewAdmob.iconTexture", "RawImage BoxCollider" },
             { "NativeAdViewAdmob.callToActionText", "Text BoxCollider" }, { "NativeAdViewAdmob.headlineText", "Text BoxCollider" },
             { "NativeAdViewAdmob.bodyText", "Text BoxCollider" },
+            { "GameSceneView.camera", "ColorCorrectionCurves ColorCorrectionCurves" }, { "GamePlayScreen.textNarrative", ">narrativePanel" },
+            { "GamePlayScreen.textNPCMiddle", ">npcPanel" }, { "GamePlayScreen.textNPCHeader", ">npcPanel" },
+            { "GamePlayScreen.imageNPCHeaderBackground", ">npcPanel" }, { "GamePlayScreen.imageNPCVoiceTriangle", ">npcPanel" },
+            { "GamePlayScreen.mePanelHeaderBackground", ">mePanel" }, { "GamePlayScreen.mePanelHeaderText", ">mePanel" },
+            { "GamePlayScreen.mePanelThoughtsHeaderBackground", ">mePanelThoughts" }, { "GamePlayScreen.mePanelThoughtsHeaderText", ">mePanelThoughts" },
+            { "GamePlayScreen.answerObj", ">answersPanel" }, { "GamePlayScreen.answerObjText", ">answerObj" },
+            { "GamePlayScreen.textAskDialogInputPlaceholder", ">textAskDialogInputField" }, { "GamePlayScreen.inputBoxPanel", "@textAskDialogInputField" },
+            { "EndOfChapter.btnNextChapter", "Button" }, { "GamePlayPhoneSMS.objAnswersText", ">objAnswers" },
         };
 
         // The prefabs the Spawner keeps a cache of, with their component.
@@ -192,7 +201,8 @@ namespace Player
 
         static void AddExtras(GameObject go, string spec)
         {
-            foreach (var token in spec.Split(' ').Where(x => x.Length > 0 && x[0] != '^' && x[0] != '@'))
+            var tokens = spec.Split(' ').Where(x => x.Length > 0 && x[0] != '^' && x[0] != '@' && x[0] != '>').ToList();
+            foreach (var token in tokens)
             {
                 if (token[0] == '+')
                 {
@@ -201,7 +211,7 @@ namespace Player
                     continue;
                 }
                 var t = FindType(token);
-                if (go.GetComponent(t) == null) go.AddComponent(t);
+                if (go.GetComponents<Component>().Count(t.IsInstanceOfType) < tokens.Count(x => x == token)) go.AddComponent(t);
             }
             // A CustomizeUI colours the graphic its object holds.
             var css = go.GetComponent<CustomizeUI>();
@@ -235,11 +245,11 @@ namespace Player
                         ArraySizes.TryGetValue(key, out var n);
                         var arr = Array.CreateInstance(ft.GetElementType(), n);
                         var holder = Container(c.transform, f.Name, n > 0 && typeof(Object).IsAssignableFrom(ft.GetElementType()));
-                        for (int i = 0; i < n; i++) arr.SetValue(Make(ft.GetElementType(), holder, f.Name + i, depth, extra), i);
+                        for (int i = 0; i < n; i++) arr.SetValue(Make(ft.GetElementType(), Inside(c, extra, i) ?? holder, f.Name + i, depth, extra), i);
                         f.SetValue(c, arr);
                         continue;
                     }
-                    var place = c.transform;
+                    var place = Inside(c, extra, 0) ?? c.transform;
                     if (extra != null && extra.StartsWith("@"))
                     {
                         var other = owner.GetField(extra.Substring(1)).GetValue(c) as Component;
@@ -258,6 +268,16 @@ namespace Player
                     var made = Make(ft, place, f.Name, depth, extra);
                     if (made != null) f.SetValue(c, made);
                 }
+        }
+
+        // ">field": the object of that field of c (its element i for an array), which this field's object sits in.
+        static Transform Inside(Component c, string extra, int i)
+        {
+            var token = extra?.Split(' ').FirstOrDefault(x => x.StartsWith(">"));
+            if (token == null) return null;
+            var v = c.GetType().GetField(token.Substring(1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(c);
+            if (v is Array a) v = a.GetValue(i);
+            return v is GameObject g ? g.transform : ((Component)v).transform;
         }
 
         static Transform Container(Transform parent, string name, bool make)
