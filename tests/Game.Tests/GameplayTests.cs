@@ -1,4 +1,10 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Assets.Scripts.Api;
 using Assets.Scripts.GamePlay;
+using Assets.Scripts.Helpers;
 using UnityEngine;
 using Xunit;
 
@@ -8,6 +14,247 @@ namespace Game.Tests
     // user has (2 premium, 10 daily); chapter 2 follows it, chapter 3 (season 2) follows chapter 2.
     public class GameplayTests
     {
+        // The taps that answer chapter 1's twelve steps: tap on, the second answer, the input, the phone's first answer.
+        static readonly string[] Chapter1 = { "GamePlayScreen.OnPointerClick", "GamePlayScreen.OnPointerClick", "GamePlayScreen.OnPointerClick",
+            "GamePlayScreen.OnPointerClick", "GamePlayScreen.OnAnswerButton 1", "GamePlayScreen.OnInputDataOK", "GamePlayScreen.OnPointerClick",
+            "GamePlayPhoneSMS.OnAnswerButton 0", "GamePlayScreen.OnPointerClick", "GamePlayScreen.OnPointerClick", "GamePlayScreen.OnPointerClick",
+            "GamePlayScreen.OnPointerClick" };
+
+        static GameDriver SignedIn()
+        {
+            var game = new GameDriver();
+            game.Do("tap TitleScreen.PlayClickEvent");
+            return game;
+        }
+
+        // A tap, then the time the next step takes to come in (old bubbles out, scene, new bubbles in, text typed).
+        static string Step(GameDriver game, string tap)
+        {
+            game.Do("tap " + tap);
+            game.Run(4);
+            return game.Screen;
+        }
+
+        static GameDriver PlayedChapter1()
+        {
+            var game = SignedIn();
+            Step(game, "ChapterScreen.PlayButtonClickEvent");
+            foreach (var tap in Chapter1) Step(game, tap);
+            return game;
+        }
+
+        static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
+        }
+
+        static bool Weather(string kind)
+        {
+            return Field<GameObject>(GameSceneWeather.instance, kind + "Parent").activeSelf;
+        }
+
+        // Each chapter on the list as season/title, with L locked, C completed (check mark), R restartable.
+        static string List()
+        {
+            return string.Join(" ", ChapterScreen.instance.GetComponentsInChildren<DisplayChapter>().Select(d =>
+                d.GetComponentInParent<DisplaySeason>().txtGroupName.text + "/" + d.txtChapterTitle.text + (d.imgLock.activeSelf ? "L" : "")
+                + (Field<GameObject>(d, "checkMark").activeSelf ? "C" : "") + (d.btnReload.gameObject.activeSelf ? "R" : "")));
+        }
+
+        [Fact]
+        public void ChapterListShowsSeasonsProgressAndCurrentChapter()
+        {
+            var game = SignedIn();
+            Assert.Equal("Season 1/1 Season 1/2L Season 2/3L", List());
+            Assert.Contains("txtChapterDesc2TopPanel: \"The rain\"", game.Screen);
+            Assert.Contains("btnPlay: <button>", game.Screen);
+            Assert.Contains("PromoteGame: PromoteGame\n  txtButtonName: \"Discover\"", game.Screen);
+
+            game = PlayedChapter1();
+            var screen = Step(game, "EndOfChapter.ChaptersClickEvent");
+            Assert.Equal("Season 1/1CR Season 1/2 Season 2/3L", List());
+            Assert.Contains("txtChapterDesc1TopPanel: \"Chapter 2\"\n  txtChapterDesc2TopPanel: \"The cafe\"", screen);
+        }
+
+        [Fact]
+        public void PlayingTheCurrentChapterShowsEachStep()
+        {
+            var game = SignedIn();
+            var screen = Step(game, "ChapterScreen.PlayButtonClickEvent");
+            Assert.DoesNotContain("ChapterScreen", screen);
+            Assert.Contains("slideInTopPanelText: \"1, The rain\"", screen);
+            Assert.Contains("textNarrative: \"It starts to rain over the park.\"\n", screen);
+            Assert.True(Weather("rain"));
+
+            var gameplay = GamePlayScreen.instance;
+            screen = Step(game, Chapter1[0]);
+            Assert.Contains("textNPCMiddle: \"Oh, you are here too!\"", screen);
+            Assert.Contains("textNPCHeader: \"Anna\"", screen);
+            Assert.DoesNotContain("textNarrative", screen);
+            Assert.Equal(Config.GAMEPLAY_BUBBLE_LABEL_FEMALE_BKCOLOR, gameplay.imageNPCHeaderBackground.color);
+            Assert.True(GameSceneView.instance.imgCharacter[0].activeSelf && GameSceneView.instance.imgCharacter[1].activeSelf);
+
+            screen = Step(game, Chapter1[1]);
+            Assert.Contains("mePanelText: \"Hi Anna!\"", screen);
+            Assert.Contains("mePanelHeaderText: \"Alex\"", screen);
+            screen = Step(game, Chapter1[2]);
+            Assert.Contains("mePanelThoughtsText: \"She looks tired.\"", screen);
+            Assert.DoesNotContain("mePanelText", screen);
+
+            screen = Step(game, Chapter1[3]);
+            Assert.Contains("answerObjText2: \"Say nothing.\"", screen);
+            Assert.Equal(screen, Step(game, "GamePlayScreen.OnPointerClick"));
+            screen = Step(game, Chapter1[4]);
+            Assert.Contains("textAskDialogInputPlaceholder: \"Type your name\"", screen);
+            Assert.DoesNotContain("answerObjText", screen);
+
+            game.Do("set GamePlayScreen.textAskDialogInputField Sam");
+            screen = Step(game, Chapter1[5]);
+            Assert.Contains("text: \"Where are you?\"\n    headerText: \"Ben\"", screen);
+            screen = Step(game, Chapter1[6]);
+            Assert.Contains("objAnswersText1: \"Not telling you.\"", screen);
+
+            screen = Step(game, Chapter1[7]);
+            Assert.Contains("textNarrative: \"You remember a winter in this cafe.\"", screen);
+            Assert.DoesNotContain("objAnswersText", screen);
+            Assert.True(Weather("snow") && !Weather("rain"));
+            Assert.True(GameSceneView.instance.cameraSepiaTone.enabled);
+            Assert.True(gameplay.eventImageHolder.activeSelf);
+            Assert.Contains(AudioManager.SharedInstance.GetComponents<AudioSource>(), a => a.isPlaying && a.clip.name.EndsWith("thunder.wav"));
+            Assert.Contains("Vibrate: pattern 0,200,25,100,25, repeat -1", game.Log);
+
+            screen = Step(game, Chapter1[8]);
+            Assert.True(GamePlayPhoneCall.instance.gameObject.activeSelf);
+            Assert.Contains("textNPCMiddle: \"I am coming to get you.\"", screen);
+            Assert.Equal(Config.GAMEPLAY_BUBBLE_LABEL_MALE_BKCOLOR, gameplay.imageNPCHeaderBackground.color);
+
+            screen = Step(game, Chapter1[9]);
+            Assert.False(GamePlayPhoneCall.instance.gameObject.activeSelf);
+            Assert.Contains("text: \"Where are you?\"", screen);
+            Assert.Contains("text: \"At the park.\"", screen);
+            Assert.Contains("text: \"I am outside.\"", screen);
+
+            screen = Step(game, Chapter1[10]);
+            Assert.Contains("textNarrative: \"Ben takes you home.\"", screen);
+            Assert.True(Weather("fire") && GameSceneView.instance.imgBackgroundBlurred.activeSelf);
+        }
+
+        [Fact]
+        public void ChapterTappedOnTheListIsPlayed()
+        {
+            var game = SignedIn();
+            var screen = Step(game, "DisplayChapter#1.PlayButtonClickEvent");
+            Assert.DoesNotContain("ChapterScreen", screen);
+            Assert.Contains("textNarrative: \"It starts to rain over the park.\"", screen);
+            Assert.Contains("textNPCMiddle: \"Oh, you are here too!\"", Step(game, "GamePlayScreen.OnPointerClick"));
+        }
+
+        [Fact]
+        public void EndOfChapterGoesOnWithTheNextChapter()
+        {
+            var game = PlayedChapter1();
+            Assert.Contains("EndOfChapter: EndOfChapter\n  btnNextChapter: <button>", game.Screen);
+            Assert.DoesNotContain("textNarrative", game.Screen);
+
+            var screen = Step(game, "EndOfChapter.NextChapterClickEvent");
+            Assert.DoesNotContain("EndOfChapter", screen);
+            Assert.Contains("slideInTopPanelText: \"2, The cafe\"", screen);
+            Assert.Contains("textNarrative: \"The next morning.\"", screen);
+        }
+
+        [Fact]
+        public void LockedChapterSaysSoAndCompletedOneRestartsOnceConfirmed()
+        {
+            var game = PlayedChapter1();
+            Step(game, "EndOfChapter.ChaptersClickEvent");
+            Assert.Contains("txtTitle: \"Locked\"", Step(game, "DisplayChapter#3.LockedChapterClickEvent"));
+            Step(game, "PopupScreen.OkayClickEvent");
+
+            var screen = Step(game, "DisplayChapter#1.ReloadClickEvent");
+            Assert.Contains("txtMessage: \"Play this chapter again from the start?\"", screen);
+            Assert.Contains("ChapterScreen", screen);
+            screen = Step(game, "PopupScreen.OkayClickEvent");
+            Assert.DoesNotContain("ChapterScreen", screen);
+            Assert.Contains("slideInTopPanelText: \"1, The rain\"", screen);
+            Assert.Contains("textNarrative: \"It starts to rain over the park.\"", screen);
+        }
+
+        [Fact]
+        public void OutOfEnergyInAChapterOffersTheBank()
+        {
+            var game = PlayedChapter1();
+            Step(game, "EndOfChapter.NextChapterClickEvent");
+            var screen = Step(game, "GamePlayScreen.OnPointerClick");
+            Assert.Contains("txtMessage: \"You have no energy left.\"", screen);
+            Assert.Contains("textNarrative: \"The next morning.\"", screen);
+
+            screen = Step(game, "PopupScreen.OkayClickEvent");
+            Assert.Contains("InAppPurchaseScreen", screen);
+            Assert.DoesNotContain("GamePlayScreen", screen);
+        }
+
+        [Fact]
+        public void GameOptionsSwitchSoundsAndLeave()
+        {
+            var game = SignedIn();
+            Step(game, "ChapterScreen.PlayButtonClickEvent");
+            var screen = Step(game, "GamePlayScreen.GamesOptionsClickEvent");
+            Assert.Contains("musicToggle: (on)", screen);
+            Assert.Contains("backgroundEffectToggle: (on)", screen);
+            game.Do("tap GameOptionsScreen.EnableMusicClickEvent");
+            game.Do("tap GameOptionsScreen.EnableBackgroundClickEvent");
+            Assert.False(AudioManager.SharedInstance.IsMusicEnabled() || AudioManager.SharedInstance.IsSfxEnabled());
+            Assert.DoesNotContain(AudioManager.SharedInstance.GetComponents<AudioSource>(), a => a.isPlaying);
+
+            game.Do("key Escape");
+            Assert.DoesNotContain("GameOptionsScreen", game.Screen);
+            Assert.Contains("GamePlayScreen", game.Screen);
+            game.Do("key Escape");
+            Assert.DoesNotContain("GamePlayScreen", game.Screen);
+            Assert.Contains("ChapterScreen", game.Screen);
+
+            Step(game, "ChapterScreen.PlayButtonClickEvent");
+            screen = Step(game, "GamePlayScreen.GamesOptionsClickEvent");
+            Assert.Contains("musicToggle: (off)", screen);
+            Assert.Contains("backgroundEffectToggle: (off)", screen);
+            screen = Step(game, "GameOptionsScreen.ExitTheGameClickEvent");
+            Assert.Contains("TitleScreen", screen);
+            Assert.DoesNotContain("GamePlayScreen", screen);
+        }
+
+        // The server stand-in answers HTTP 500 to an answer number past int.
+        [Fact]
+        public void FailedCallIsRetriedThenReportedThenOfferedAgain()
+        {
+            var game = SignedIn();
+            var console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(output));
+            try
+            {
+                int calls = 0;
+                string uri = Config.GetConfigGameApiURL().TrimEnd('/') + "/chapters/answer/99999999999";
+                Func<int> reports = () => output.ToString().Split("error report: URL: " + uri + "\n").Length - 1;
+                ClientServerManager.SendServerCall<string>(new CSRequestHelper
+                    { Uri = uri, Method = "PUT", Headers = GameManager.instance.getGameData().buildAuthDict() }, r => calls++);
+                game.Run(1.5f);
+                Assert.Equal(0, reports());
+                game.Run(2f);
+                Assert.Equal(3, calls);
+                Assert.Equal(1, reports());
+                Assert.Contains("txtMessage: \"The connection failed. Try again?\"", game.Screen);
+
+                game.Do("tap PopupScreen.OkayClickEvent");
+                Assert.Equal(4, calls);
+                Assert.Equal(2, reports());
+                Assert.Contains("txtMessage: \"The connection failed. Try again?\"", game.Screen);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+        }
+
         static GamePlayScreenState Parse(string payload)
         {
             GamePlayScreenState state;
