@@ -68,7 +68,7 @@ namespace Game.Tests
             Assert.Equal("Season 1/1 Season 1/2L Season 2/3L", List());
             Assert.Contains("txtChapterDesc2TopPanel: \"The rain\"", game.Screen);
             Assert.Contains("btnPlay: <button>", game.Screen);
-            Assert.Contains("PromoteGame: PromoteGame\n  txtButtonName: \"Discover\"", game.Screen);
+            Assert.Contains("PromoteGame: PromoteGame\n    txtButtonName: \"Discover\"", game.Screen);
 
             game = PlayedChapter1();
             var screen = Step(game, "EndOfChapter.ChaptersClickEvent");
