@@ -84,20 +84,5 @@ namespace Game.Tests
             Assert.Contains(game.Server.Reports, r => r.StartsWith("reports/analytics ")
                 && r.Contains("\"location\":\"Free PA Screen\",\"adType\":\"Interstitial\",\"adMediator\":\"chartboost\""));
         }
-
-        // No address the game calls fails against the stand-in, so the call goes to one it does not serve.
-        [Fact]
-        public void FailingCallIsReportedOnlyAfterItsRetries()
-        {
-            var game = new GameDriver();
-            string uri = RestApi.getAPI_BigConfiguration() + "/missing";
-            ClientServerManager.SendServerCall<string>(new CSRequestHelper { Uri = uri, Method = "GET" }, r => { }, false);
-            game.Run(1.5f);
-            Assert.DoesNotContain(game.Server.Reports, r => r.Contains(uri));
-            game.Run(2f);
-            Assert.Equal(2, game.Log.Count(l => l == "Retrying.. => " + uri));
-            Assert.Single(game.Server.Reports, r => r.StartsWith("reports/error URL: " + uri));
-            Assert.Contains("The connection failed. Try again?", game.Screen);
-        }
     }
 }

@@ -227,32 +227,22 @@ namespace Game.Tests
         public void FailedCallIsRetriedThenReportedThenOfferedAgain()
         {
             var game = SignedIn();
-            var console = Console.Out;
-            var output = new StringWriter();
-            Console.SetOut(TextWriter.Synchronized(output));
-            try
-            {
-                int calls = 0;
-                string uri = Config.GetConfigGameApiURL().TrimEnd('/') + "/chapters/answer/99999999999";
-                Func<int> reports = () => output.ToString().Split("error report: URL: " + uri + "\n").Length - 1;
-                ClientServerManager.SendServerCall<string>(new CSRequestHelper
-                    { Uri = uri, Method = "PUT", Headers = GameManager.instance.getGameData().buildAuthDict() }, r => calls++);
-                game.Run(1.5f);
-                Assert.Equal(0, reports());
-                game.Run(2f);
-                Assert.Equal(3, calls);
-                Assert.Equal(1, reports());
-                Assert.Contains("txtMessage: \"The connection failed. Try again?\"", game.Screen);
+            int calls = 0;
+            string uri = Config.GetConfigGameApiURL().TrimEnd('/') + "/chapters/answer/99999999999";
+            Func<int> reports = () => game.Server.Reports.Count(r => r.StartsWith("reports/error URL: " + uri + "\n"));
+            ClientServerManager.SendServerCall<string>(new CSRequestHelper
+                { Uri = uri, Method = "PUT", Headers = GameManager.instance.getGameData().buildAuthDict() }, r => calls++);
+            game.Run(1.5f);
+            Assert.Equal(0, reports());
+            game.Run(2f);
+            Assert.Equal(3, calls);
+            Assert.Equal(1, reports());
+            Assert.Contains("txtMessage: \"The connection failed. Try again?\"", game.Screen);
 
-                game.Do("tap PopupScreen.OkayClickEvent");
-                Assert.Equal(4, calls);
-                Assert.Equal(2, reports());
-                Assert.Contains("txtMessage: \"The connection failed. Try again?\"", game.Screen);
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
+            game.Do("tap PopupScreen.OkayClickEvent");
+            Assert.Equal(4, calls);
+            Assert.Equal(2, reports());
+            Assert.Contains("txtMessage: \"The connection failed. Try again?\"", game.Screen);
         }
 
         static GamePlayScreenState Parse(string payload)
