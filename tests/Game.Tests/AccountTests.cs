@@ -9,21 +9,10 @@ namespace Game.Tests
         // A new guest on the My account screen, opened from the settings.
         static GameDriver MyAccount()
         {
-            var game = new GameDriver();
-            game.Do("tap TitleScreen.PlayClickEvent");
+            var game = GameDriver.Guest();
             game.Do("tap ChapterScreen.SettingsButtonClickEvent");
             game.Do("tap SettingsScreen.MyAccountClickEvent");
             return game;
-        }
-
-        static string SignUp(GameDriver game)
-        {
-            string email = Guid.NewGuid().ToString("N") + "@example.com";
-            game.Do("tap MyAccountScreen.DontHaveWelsanoClickEvent");
-            game.Do("set SignupWelsanoAccount.inputEmailAddress " + email);
-            game.Do("set SignupWelsanoAccount.inputPassword secret");
-            game.Do("tap SignupWelsanoAccount.SignUpWithWelsanoAccountClickEvent");
-            return email;
         }
 
         [Fact]
@@ -74,7 +63,7 @@ namespace Game.Tests
             Assert.Contains("Please type your e-mail and password.", game.Screen);
             game.Do("tap PopupScreen.OkayClickEvent");
 
-            string email = SignUp(game);
+            string email = game.SignUp();
             Assert.Contains("E-mail: <b>" + email + "</b>", game.Screen);
             Assert.Contains("deleteAccountAllGames", game.Screen);
             Assert.DoesNotContain("mergeAccountSection", game.Screen);
@@ -107,7 +96,7 @@ namespace Game.Tests
         [Fact]
         public void AlreadyHaveAnAccountSignsInWithEmailOrFacebook()
         {
-            string email = SignUp(MyAccount());
+            string email = MyAccount().SignUp();
 
             var game = MyAccount();
             game.Do("tap MyAccountScreen.AlreadyWelsanoAccountClickEvent");
@@ -130,7 +119,7 @@ namespace Game.Tests
             foreach (bool allGames in new[] { false, true })
             {
                 var game = MyAccount();
-                if (allGames) SignUp(game);
+                if (allGames) game.SignUp();
                 game.Do("tap MyAccountScreen.DeleteAccountClickEvent");
                 Assert.DoesNotContain("PopupScreen", game.Screen);
                 game.Do("set MyAccountScreen.deleteAccount" + (allGames ? "AllGames" : "ThisGame") + " on");
@@ -145,8 +134,7 @@ namespace Game.Tests
         [Fact]
         public void EscapeOnTheChapterListAsksThenSignsOut()
         {
-            var game = new GameDriver();
-            game.Do("tap TitleScreen.PlayClickEvent");
+            var game = GameDriver.Guest();
             game.Do("key Escape");
             Assert.Contains("Do you want to sign out?", game.Screen);
             game.Do("tap PopupScreen.OkayClickEvent");
@@ -160,7 +148,7 @@ namespace Game.Tests
         public void InfoBoxGrowsOnceForARegisteredUser()
         {
             var game = MyAccount();
-            SignUp(game);
+            game.SignUp();
             var box = MyAccountScreen.instance.textMyInformation.transform.parent.GetComponent<RectTransform>();
             float height = box.sizeDelta.y;
             game.Do("tap MyAccountScreen.CloseClickEvent");

@@ -10,8 +10,7 @@ namespace Game.Tests
     {
         static GameDriver OpenFromMenu()
         {
-            var game = new GameDriver();
-            game.Do("tap TitleScreen.PlayClickEvent");
+            var game = GameDriver.Guest();
             game.Do("tap ChapterScreen.MenuButtonClickEvent");
             game.Do("tap MenuScreen.DressUpClickEvent");
             game.Do("tap DressUpCategory#2.ClickEvent");

@@ -9,17 +9,10 @@ namespace Game.Tests
     // Memories, the promote banner and the menu's links, push notifications, ads and what reaches the server.
     public class ExtrasTests
     {
-        static GameDriver SignedIn()
-        {
-            var game = new GameDriver();
-            game.Do("tap TitleScreen.PlayClickEvent");
-            return game;
-        }
-
         [Fact]
         public void MemoriesShowLockedAndUnlockedPicturesAndOneOpens()
         {
-            var game = SignedIn();
+            var game = GameDriver.Guest();
             game.Do("tap ChapterScreen.MenuButtonClickEvent");
             game.Do("tap MenuScreen.MemoriesClickEvent");
             var pictures = Object.FindObjectsOfType<DisplayPicture>().ToDictionary(p => p.txtName.text);
@@ -34,7 +27,7 @@ namespace Game.Tests
         [Fact]
         public void PromoteBannerAndMenuLinksOpenTheirAddresses()
         {
-            var game = SignedIn();
+            var game = GameDriver.Guest();
             Assert.Contains("txtButtonName: \"Discover\"", game.Screen);
             game.Do("tap PromoteGame.DicoverButtonClickEvent");
             game.Do("tap ChapterScreen.MenuButtonClickEvent");
@@ -65,7 +58,7 @@ namespace Game.Tests
         [Fact]
         public void GameplayShowsTheBannerAndTheChapterStartIsAContentView()
         {
-            var game = SignedIn();
+            var game = GameDriver.Guest();
             game.Do("tap DisplayChapter.PlayButtonClickEvent");
             game.Run(2f);
             Assert.Contains("GamePlayScreen", game.Screen);
@@ -77,7 +70,7 @@ namespace Game.Tests
         [Fact]
         public void InterstitialFromTheServersOrderReachesTheAnalyticsAddress()
         {
-            var game = SignedIn();
+            var game = GameDriver.Guest();
             game.Do("notify page=FREEPA");
             game.Do("tap FreeApScreen.CloseClickEvent");
             Assert.Contains("Chartboost: interstitial shown at Default", game.Log);

@@ -43,6 +43,26 @@ namespace Game.Tests
 
         public string Screen { get { return Commands.Screen(); } }
 
+        /// <summary>A new user who played as a guest: on the chapter list.</summary>
+        public static GameDriver Guest()
+        {
+            var game = new GameDriver();
+            game.Do("tap TitleScreen.PlayClickEvent");
+            return game;
+        }
+
+        /// <summary>Signs up with e-mail from the My account screen, through the game's sign-up screen.</summary>
+        public string SignUp(string email = null, string password = "secret", string name = null)
+        {
+            email = email ?? Guid.NewGuid().ToString("N") + "@example.com";
+            Do("tap MyAccountScreen.DontHaveWelsanoClickEvent");
+            Do("set SignupWelsanoAccount.inputEmailAddress " + email);
+            Do("set SignupWelsanoAccount.inputPassword " + password);
+            if (name != null) Do("set SignupWelsanoAccount.inputNameOfCharacter " + name);
+            Do("tap SignupWelsanoAccount.SignUpWithWelsanoAccountClickEvent");
+            return email;
+        }
+
         public GameServer.Server Server { get { return server; } }
     }
 }

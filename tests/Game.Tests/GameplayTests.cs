@@ -20,13 +20,6 @@ namespace Game.Tests
             "GamePlayPhoneSMS.OnAnswerButton 0", "GamePlayScreen.OnPointerClick", "GamePlayScreen.OnPointerClick", "GamePlayScreen.OnPointerClick",
             "GamePlayScreen.OnPointerClick" };
 
-        static GameDriver SignedIn()
-        {
-            var game = new GameDriver();
-            game.Do("tap TitleScreen.PlayClickEvent");
-            return game;
-        }
-
         // A tap, then the time the next step takes to come in (old bubbles out, scene, new bubbles in, text typed).
         static string Step(GameDriver game, string tap)
         {
@@ -37,7 +30,7 @@ namespace Game.Tests
 
         static GameDriver PlayedChapter1()
         {
-            var game = SignedIn();
+            var game = GameDriver.Guest();
             Step(game, "ChapterScreen.PlayButtonClickEvent");
             foreach (var tap in Chapter1) Step(game, tap);
             return game;
@@ -64,7 +57,7 @@ namespace Game.Tests
         [Fact]
         public void ChapterListShowsSeasonsProgressAndCurrentChapter()
         {
-            var game = SignedIn();
+            var game = GameDriver.Guest();
             Assert.Equal("Season 1/1 Season 1/2L Season 2/3L", List());
             Assert.Contains("txtChapterDesc2TopPanel: \"The rain\"", game.Screen);
             Assert.Contains("btnPlay: <button>", game.Screen);
@@ -79,7 +72,7 @@ namespace Game.Tests
         [Fact]
         public void PlayingTheCurrentChapterShowsEachStep()
         {
-            var game = SignedIn();
+            var game = GameDriver.Guest();
             var screen = Step(game, "ChapterScreen.PlayButtonClickEvent");
             Assert.DoesNotContain("ChapterScreen", screen);
             Assert.Contains("slideInTopPanelText: \"1, The rain\"", screen);
@@ -142,7 +135,7 @@ namespace Game.Tests
         [Fact]
         public void ChapterTappedOnTheListIsPlayed()
         {
-            var game = SignedIn();
+            var game = GameDriver.Guest();
             var screen = Step(game, "DisplayChapter#1.PlayButtonClickEvent");
             Assert.DoesNotContain("ChapterScreen", screen);
             Assert.Contains("textNarrative: \"It starts to rain over the park.\"", screen);
@@ -196,7 +189,7 @@ namespace Game.Tests
         [Fact]
         public void GameOptionsSwitchSoundsAndLeave()
         {
-            var game = SignedIn();
+            var game = GameDriver.Guest();
             Step(game, "ChapterScreen.PlayButtonClickEvent");
             var screen = Step(game, "GamePlayScreen.GamesOptionsClickEvent");
             Assert.Contains("musicToggle: (on)", screen);
@@ -226,7 +219,7 @@ namespace Game.Tests
         [Fact]
         public void FailedCallIsRetriedThenReportedThenOfferedAgain()
         {
-            var game = SignedIn();
+            var game = GameDriver.Guest();
             int calls = 0;
             string uri = Config.GetConfigGameApiURL().TrimEnd('/') + "/chapters/answer/99999999999";
             Func<int> reports = () => game.Server.Reports.Count(r => r.StartsWith("reports/error URL: " + uri + "\n"));
@@ -291,8 +284,7 @@ namespace Game.Tests
         [Fact]
         public void PhoneComesInWhenItsHistoryFails()
         {
-            var game = new GameDriver();
-            game.Do("tap TitleScreen.PlayClickEvent");
+            var game = GameDriver.Guest();
             game.Do("tap ChapterScreen.PlayButtonClickEvent");
             GamePlayPhoneSMS.instance.ShowPhoneInAnim(99);
             GamePlayScreen.instance.StartCoroutine(GamePlayPhoneSMS.instance.SetupMe("Alex", "Anyone there?"));

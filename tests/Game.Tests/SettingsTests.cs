@@ -8,24 +8,13 @@ namespace Game.Tests
 {
     public class SettingsTests
     {
-        static GameDriver Playing()
-        {
-            var game = new GameDriver();
-            game.Do("tap TitleScreen.PlayClickEvent");
-            return game;
-        }
-
         [Fact]
         public void SettingsShowTheNameAndKeepTheSwitchesAfterARestart()
         {
-            var game = Playing();
+            var game = GameDriver.Guest();
             game.Do("tap ChapterScreen.SettingsButtonClickEvent");
             game.Do("tap SettingsScreen.MyAccountClickEvent");
-            game.Do("tap MyAccountScreen.DontHaveWelsanoClickEvent");
-            game.Do("set SignupWelsanoAccount.inputEmailAddress " + Guid.NewGuid().ToString("N") + "@example.com");
-            game.Do("set SignupWelsanoAccount.inputPassword secret");
-            game.Do("set SignupWelsanoAccount.inputNameOfCharacter Robin");
-            game.Do("tap SignupWelsanoAccount.SignUpWithWelsanoAccountClickEvent");
+            game.SignUp(name: "Robin");
             game.Do("tap MyAccountScreen.CloseClickEvent");
 
             game.Do("tap ChapterScreen.SettingsButtonClickEvent");
@@ -46,7 +35,7 @@ namespace Game.Tests
         [Fact]
         public void SettingsSlideAwayWhenLeavingForSupport()
         {
-            var game = Playing();
+            var game = GameDriver.Guest();
             game.Do("tap ChapterScreen.SettingsButtonClickEvent");
             Player.Commands.Run("tap SettingsScreen.SupportClickEvent");
             game.Run(0.4f);
@@ -57,7 +46,7 @@ namespace Game.Tests
         [Fact]
         public void ChangingTheLanguageFromMyAccountReloadsTheChapterList()
         {
-            var game = Playing();
+            var game = GameDriver.Guest();
             Assert.Contains("\"Chapter 1\"", game.Screen);
             game.Do("tap ChapterScreen.SettingsButtonClickEvent");
             game.Do("tap SettingsScreen.MyAccountClickEvent");
@@ -80,7 +69,7 @@ namespace Game.Tests
         [Fact]
         public void RateUsOpensTheStore()
         {
-            var game = Playing();
+            var game = GameDriver.Guest();
             Assert.DoesNotContain("RateUs", game.Screen);
             RatePromptShownDaysAgo(2);
             game.Start();
@@ -93,7 +82,7 @@ namespace Game.Tests
         [Fact]
         public void RateUsLaterWaitsLongerAndNeverStopsThePrompt()
         {
-            var game = Playing();
+            var game = GameDriver.Guest();
             RatePromptShownDaysAgo(2);
             game.Start();
             game.Do("tap RateUs.OnLaterClickEvent");
@@ -145,7 +134,7 @@ namespace Game.Tests
         [Fact]
         public void SupportShowsTheFaqAndSendsAMessage()
         {
-            var game = Playing();
+            var game = GameDriver.Guest();
             game.Do("tap ChapterScreen.SettingsButtonClickEvent");
             game.Do("tap SettingsScreen.SupportClickEvent");
             Assert.Contains("\"Contact us\"", game.Screen);

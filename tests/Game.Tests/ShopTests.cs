@@ -8,19 +8,12 @@ namespace Game.Tests
 {
     public class ShopTests
     {
-        static GameDriver Play()
-        {
-            var game = new GameDriver();
-            game.Do("tap TitleScreen.PlayClickEvent");
-            return game;
-        }
-
         static bool Logged(GameDriver game, string text) { return game.Log.Any(l => l.Contains(text)); }
 
         [Fact]
         public void MenuShowsSessionEnergyAndCloses()
         {
-            var game = Play();
+            var game = GameDriver.Guest();
             game.Do("tap ChapterScreen.MenuButtonClickEvent");
             Assert.Contains("txtEnergy: \"10/10\"", game.Screen);
             Assert.Contains("txtEnergyPremium: \"2\"", game.Screen);
@@ -33,7 +26,7 @@ namespace Game.Tests
         [Fact]
         public void BankShowsServerProductsAndAnUnpaidPurchaseGrantsNothing()
         {
-            var game = Play();
+            var game = GameDriver.Guest();
             game.Do("tap ChapterScreen.MenuButtonClickEvent");
             game.Do("tap MenuScreen.BankClickEvent");
             string bank = game.Screen;
@@ -56,7 +49,7 @@ namespace Game.Tests
         [Fact]
         public void PendingPurchaseIsSentAgainAtStartAndKeptWhenTheServerRefuses()
         {
-            var game = Play();
+            var game = GameDriver.Guest();
             string pending = Path.Combine(game.DataDir, "IAP.txt");
             File.WriteAllText(pending, "energy_50 token1 transaction1\n");
 
@@ -78,7 +71,7 @@ namespace Game.Tests
         [Fact]
         public void FreeEnergyChestsCalendarAndAds()
         {
-            var game = Play();
+            var game = GameDriver.Guest();
             game.Do("tap ChapterScreen.MenuButtonClickEvent");
             game.Do("tap MenuScreen.FreeApClickEvent");
             string screen = game.Screen;
@@ -115,7 +108,7 @@ namespace Game.Tests
         [Fact]
         public void CalendarChestWithVideoAddsTheVideoReward()
         {
-            var game = Play();
+            var game = GameDriver.Guest();
             game.Do("tap ChapterScreen.MenuButtonClickEvent");
             game.Do("tap MenuScreen.FreeApClickEvent");
             game.Do("tap FreeApScreen.ClaimCalendarChestClickEvent");
@@ -128,7 +121,7 @@ namespace Game.Tests
         [Fact]
         public void RandomChestOpenedBeforeTheServerSaysReadyShowsTheServerError()
         {
-            var game = Play();
+            var game = GameDriver.Guest();
             game.Do("tap ChapterScreen.MenuButtonClickEvent");
             game.Do("tap MenuScreen.FreeApClickEvent");
             game.Do("tap FreeApScreen.ClaimCalendarChestClickEvent");
@@ -147,7 +140,7 @@ namespace Game.Tests
         [Fact]
         public void RandomChestWaitsForTodaysCalendarChest()
         {
-            var game = Play();
+            var game = GameDriver.Guest();
             game.Do("tap ChapterScreen.MenuButtonClickEvent");
             game.Do("tap MenuScreen.FreeApClickEvent");
             game.Do("tap FreeApScreen.OpenSafeWinsClickEvent");
@@ -159,7 +152,7 @@ namespace Game.Tests
         [Fact]
         public void DailyChestShowsItsAmountAndOpens()
         {
-            var game = Play();
+            var game = GameDriver.Guest();
             game.Do("tap ChapterScreen.MenuButtonClickEvent");
             game.Do("tap MenuScreen.FreeApClickEvent");
             Assert.Contains("dailyRewardAmountText: \"10\"", game.Screen);
@@ -175,7 +168,7 @@ namespace Game.Tests
         [Fact]
         public void ChestNoticeOnTheChapterListOpensFreeEnergy()
         {
-            var game = Play();
+            var game = GameDriver.Guest();
             Assert.True(ChapterScreen.instance.chestAnimation.activeInHierarchy);
             game.Do("tap ChapterScreen.OnChestIconClickEvent");
             Assert.False(ChapterScreen.instance.chestAnimation.activeSelf);

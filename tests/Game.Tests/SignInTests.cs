@@ -7,14 +7,10 @@ namespace Game.Tests
         // An account made on another device, as a guest signs up through the game's own account screens.
         static void SignUp(string email, string password)
         {
-            var other = new GameDriver();
-            other.Do("tap TitleScreen.PlayClickEvent");
+            var other = GameDriver.Guest();
             other.Do("tap ChapterScreen.SettingsButtonClickEvent");
             other.Do("tap SettingsScreen.MyAccountClickEvent");
-            other.Do("tap MyAccountScreen.DontHaveWelsanoClickEvent");
-            other.Do("set SignupWelsanoAccount.inputEmailAddress " + email);
-            other.Do("set SignupWelsanoAccount.inputPassword " + password);
-            other.Do("tap SignupWelsanoAccount.SignUpWithWelsanoAccountClickEvent");
+            other.SignUp(email, password);
             Assert.Contains("E-mail: <b>" + email + "</b>", other.Screen);
         }
 
@@ -80,8 +76,7 @@ namespace Game.Tests
         [Fact]
         public void LogOutFromSettings()
         {
-            var game = new GameDriver();
-            game.Do("tap TitleScreen.PlayClickEvent");
+            var game = GameDriver.Guest();
             game.Do("tap ChapterScreen.SettingsButtonClickEvent");
             game.Do("tap SettingsScreen.LogoutClickEvent");
             game.Run(4f);
