@@ -84,7 +84,6 @@ namespace UnityEngine
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) { shader = source.shader; color = source.color; }
         public void SetFloat(string name, float value) { }
-        public void SetVector(string name, Vector4 value) { }
         public void SetTexture(string name, Texture value) { }
         public void SetColor(string name, Color value) { }
     }
@@ -103,8 +102,6 @@ namespace UnityEngine
         public Material material = new Material((Shader)null);
         public Material sharedMaterial { get { return material; } set { material = value; } }
     }
-
-    public class MeshRenderer : Renderer { }
 
     public class SpriteRenderer : Renderer
     {
@@ -178,12 +175,4 @@ namespace UnityEngine
 
     public class Collider : Component { public bool enabled = true; }
     public class BoxCollider : Collider { public Vector3 size = Vector3.one; public Vector3 center; }
-    public class BoxCollider2D : Collider { public Vector2 size = Vector2.one; public Vector2 offset; }
-
-    public class Animator : Behaviour
-    {
-        public void SetTrigger(string name) { }
-        public void SetBool(string name, bool value) { }
-        public void Play(string state) { }
-    }
 }

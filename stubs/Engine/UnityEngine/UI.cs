@@ -92,13 +92,10 @@ namespace UnityEngine.UI
 
     public class MaskableGraphic : Graphic { }
 
-    public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
-
     public class Text : MaskableGraphic
     {
         public virtual string text { get; set; } = "";
         public int fontSize = 14;
-        public TextAnchor alignment;
         public float preferredHeight { get { return fontSize * 1.2f * Math.Max(1, (text ?? "").Split('\n').Length); } }
         public float preferredWidth { get { return fontSize * 0.6f * (text ?? "").Length; } }
     }
@@ -219,7 +216,6 @@ namespace UnityEngine.UI
     public abstract class LayoutGroup : UIBehaviour
     {
         public RectOffset padding = new RectOffset();
-        public TextAnchor childAlignment;
         public virtual void CalculateLayoutInputHorizontal() { }
         public virtual void CalculateLayoutInputVertical() { }
         public virtual void SetLayoutHorizontal() { }
@@ -233,20 +229,6 @@ namespace UnityEngine.UI
     }
 
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class GridLayoutGroup : LayoutGroup { public Vector2 cellSize, spacing; }
-
-    public class ContentSizeFitter : UIBehaviour
-    {
-        public enum FitMode { Unconstrained = 0, MinSize = 1, PreferredSize = 2 }
-        public FitMode horizontalFit, verticalFit;
-    }
-
-    public class LayoutElement : UIBehaviour
-    {
-        public bool ignoreLayout;
-        public float minHeight = -1, minWidth = -1, preferredHeight = -1, preferredWidth = -1, flexibleHeight = -1, flexibleWidth = -1;
-    }
 
     public class AspectRatioFitter : UIBehaviour
     {
@@ -262,8 +244,6 @@ namespace UnityEngine.UI
         public Vector2 referenceResolution = new Vector2(800, 600);
         public float matchWidthOrHeight;
     }
-
-    public class Mask : UIBehaviour { public bool showMaskGraphic = true; }
 
     public static class LayoutRebuilder
     {
