@@ -6,16 +6,12 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
     public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
 
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode;
-        public TextureWrapMode wrapMode;
     }
 
     public class Texture2D : Texture
@@ -43,8 +39,6 @@ namespace UnityEngine
 
         public Color[] GetPixels() { return (Color[])pixels.Clone(); }
         public void SetPixels(Color[] colors) { if (colors.Length == pixels.Length) pixels = (Color[])colors.Clone(); }
-        public Color GetPixel(int x, int y) { return pixels[Math.Clamp(y, 0, height - 1) * width + Math.Clamp(x, 0, width - 1)]; }
-        public void SetPixel(int x, int y, Color c) { pixels[y * width + x] = c; }
         public void ReadPixels(Rect source, int destX, int destY) { }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
@@ -84,8 +78,6 @@ namespace UnityEngine
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) { shader = source.shader; color = source.color; }
         public void SetFloat(string name, float value) { }
-        public void SetTexture(string name, Texture value) { }
-        public void SetColor(string name, Color value) { }
     }
 
     public static class Graphics
@@ -98,7 +90,6 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
         public Material material = new Material((Shader)null);
         public Material sharedMaterial { get { return material; } set { material = value; } }
     }
@@ -115,11 +106,8 @@ namespace UnityEngine
     {
         public float orthographicSize = 5f;
         public bool orthographic = true;
-        public Color backgroundColor = Color.black;
         public float depth;
         public static Camera main { get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.tag == "MainCamera") ?? Object.FindObjectOfType<Camera>(); } }
-        public Vector3 ScreenToWorldPoint(Vector3 p) { return p; }
-        public Vector3 WorldToScreenPoint(Vector3 p) { return p; }
     }
 
     public class Canvas : Behaviour
@@ -127,9 +115,6 @@ namespace UnityEngine
         public RenderMode renderMode;
         public Camera worldCamera;
         public int sortingOrder;
-        public bool overrideSorting;
-        public float planeDistance = 100f;
-        public float scaleFactor = 1f;
         public static void ForceUpdateCanvases() { }
     }
 
@@ -137,33 +122,27 @@ namespace UnityEngine
     {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
-        public bool ignoreParentGroups;
     }
 
     public class CanvasRenderer : Component
     {
         float a = 1f;
         public void SetAlpha(float alpha) { a = alpha; }
-        public float GetAlpha() { return a; }
     }
 
     public class AudioClip : Object
     {
-        public float length;
     }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
         public float volume = 1f;
-        public float pitch = 1f;
         public bool loop, mute, playOnAwake;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = clip != null; }
         public void Stop() { isPlaying = false; }
         public void Pause() { isPlaying = false; }
-        public void PlayOneShot(AudioClip c, float volumeScale = 1f) { }
     }
 
     public class ParticleSystem : Component

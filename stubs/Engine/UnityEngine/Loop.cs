@@ -12,12 +12,8 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float fixedTime { get { return time; } }
-        public static float unscaledTime { get { return time; } }
-        public static float realtimeSinceStartup { get { return time; } }
-        public static float timeSinceLevelLoad { get { return time; } }
         public static float deltaTime { get; internal set; } = 0.02f;
         public static float unscaledDeltaTime { get { return deltaTime; } }
-        public static float fixedDeltaTime = 0.02f;
         public static float timeScale = 1f;
         public static int frameCount { get; internal set; }
     }

@@ -25,7 +25,6 @@ namespace UnityEngine
             set { if (this is Component c && !(c.gameObject is null)) c.gameObject.name = value; else ownName = value; }
         }
 
-        public int GetInstanceID() { return id; }
 
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 
@@ -208,8 +207,6 @@ namespace UnityEngine
         }
 
         public static GameObject FindWithTag(string tag) { return all.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return all.Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
 
         internal override void OnEngineDestroy() { base.OnEngineDestroy(); all.Remove(this); }
     }
@@ -256,7 +253,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken, started;
-        public bool useGUILayout = true;
 
         public static void print(object message) { Debug.Log(message); }
 
@@ -277,7 +273,6 @@ namespace UnityEngine
 
         public void StopCoroutine(Coroutine routine) { Loop.StopCoroutine(this, routine, null); }
         public void StopCoroutine(IEnumerator routine) { Loop.StopCoroutine(this, null, routine); }
-        public void StopAllCoroutines() { Loop.StopCoroutine(this, null, null); }
     }
 
     public class Transform : Component, IEnumerable
@@ -334,9 +329,7 @@ namespace UnityEngine
             parentT.children.Insert(Math.Max(0, Math.Min(index, parentT.children.Count)), this);
         }
 
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
 
         public Transform Find(string n)
         {
@@ -349,7 +342,6 @@ namespace UnityEngine
             return t;
         }
 
-        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
         internal IEnumerable<GameObject> Subtree()
@@ -363,7 +355,6 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public enum Axis { Horizontal = 0, Vertical = 1 }
-        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
 
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax = new Vector2(0.5f, 0.5f);

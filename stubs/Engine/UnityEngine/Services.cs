@@ -23,10 +23,8 @@ namespace UnityEngine
 
         public static void Log(object message) { Write(message?.ToString() ?? "Null", LogType.Log); }
         public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Write(message?.ToString() ?? "Null", LogType.Warning); }
         public static void LogError(object message) { Write(message?.ToString() ?? "Null", LogType.Error); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception e) { Write(e.ToString(), LogType.Exception); }
     }
 
@@ -42,14 +40,10 @@ namespace UnityEngine
 
         /// <summary>The folder PlayerPrefs and downloaded files live in; the Player and each test choose it.</summary>
         public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "game-data");
-        public static string temporaryCachePath { get { return persistentDataPath; } }
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static string version { get; set; } = "1.0.0";
         public static string identifier { get; set; } = "com.stand.in.game";
         public static string productName { get; set; } = "Game";
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return true; } }
-        public static int targetFrameRate = 60;
         public static bool quitRequested { get; private set; }
 
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
@@ -70,7 +64,6 @@ namespace UnityEngine
         public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
         public static ScreenOrientation orientation = ScreenOrientation.Portrait;
         public static bool autorotateToPortrait = true, autorotateToPortraitUpsideDown = true, autorotateToLandscapeLeft, autorotateToLandscapeRight;
-        public static int sleepTimeout;
     }
 
     public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
@@ -84,7 +77,6 @@ namespace UnityEngine
         /// <summary>Presses a key for the next frame (the Player's `key` command).</summary>
         public static void PressKey(KeyCode key) { down.Add(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKey(KeyCode key) { return down.Contains(key); }
         internal static void EndFrame() { down.Clear(); }
     }
 
@@ -120,13 +112,11 @@ namespace UnityEngine
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void SetString(string key, string value) { Set(key, value); }
         public static void SetInt(string key, int value) { Set(key, value); }
         public static void SetFloat(string key, float value) { Set(key, value); }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out var v) && v.Type == JTokenType.String ? (string)v : defaultValue; }
         public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out var v) && v.Type == JTokenType.Integer ? (int)v : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Values.TryGetValue(key, out var v) && (v.Type == JTokenType.Float || v.Type == JTokenType.Integer) ? (float)v : defaultValue; }
     }
 
     public class TextAsset : Object
@@ -170,7 +160,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static void UnloadUnusedAssets() { }
     }
 
     public static class JsonUtility
@@ -229,7 +218,6 @@ namespace UnityEngine
                 }
             return o;
         }
-        public static void FromJsonOverwrite(string json, object target) { JsonConvert.PopulateObject(json, target, settings); }
         public static string ToJson(object obj) { return ToJson(obj, false); }
 
         public static string ToJson(object obj, bool prettyPrint)

@@ -17,8 +17,6 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         internal List<Delegate> listeners = new List<Delegate>();
-        public void RemoveAllListeners() { listeners.Clear(); }
-        public int GetPersistentEventCount() { return listeners.Count; }
 
         internal UnityEventBase CloneRemapped(Func<Delegate, Delegate> remap)
         {
@@ -65,7 +63,6 @@ namespace UnityEngine.EventSystems
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position;
-        public GameObject pointerPress;
     }
 
     public interface IEventSystemHandler { }
@@ -77,7 +74,6 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public virtual Color color { get; set; } = Color.white;
-        public bool raycastTarget = true;
         public Material material;
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
 
@@ -87,7 +83,6 @@ namespace UnityEngine.UI
         }
 
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { canvasRenderer.SetAlpha(alpha); }
-        public void SetAllDirty() { }
     }
 
     public class MaskableGraphic : Graphic { }
@@ -96,8 +91,6 @@ namespace UnityEngine.UI
     {
         public virtual string text { get; set; } = "";
         public int fontSize = 14;
-        public float preferredHeight { get { return fontSize * 1.2f * Math.Max(1, (text ?? "").Split('\n').Length); } }
-        public float preferredWidth { get { return fontSize * 0.6f * (text ?? "").Length; } }
     }
 
     public class Image : MaskableGraphic
@@ -106,20 +99,17 @@ namespace UnityEngine.UI
         public Sprite sprite;
         public Sprite overrideSprite { get { return sprite; } set { sprite = value; } }
         public Type type;
-        public bool preserveAspect;
         public float fillAmount = 1f;
     }
 
     public class RawImage : MaskableGraphic
     {
         public Texture texture;
-        public Rect uvRect = new Rect(0, 0, 1, 1);
     }
 
     public class Selectable : UIBehaviour
     {
         public bool interactable = true;
-        public Graphic targetGraphic;
     }
 
     public class Button : Selectable
@@ -176,23 +166,16 @@ namespace UnityEngine.UI
         }
 
         public IEnumerable<Toggle> ActiveToggles() { return Members().Where(t => t.isOn); }
-        public bool AnyTogglesOn() { return ActiveToggles().Any(); }
-        public void SetAllTogglesOff() { foreach (var t in ActiveToggles().ToArray()) allowSwitchOffOnce(t); }
     }
 
     public class InputField : Selectable
     {
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
-        public enum ContentType { Standard = 0, Autocorrected = 1, IntegerNumber = 2, DecimalNumber = 3, Alphanumeric = 4, Name = 5, EmailAddress = 6, Password = 7, Pin = 8, Custom = 9 }
 
         string value = "";
         public OnChangeEvent onValueChanged = new OnChangeEvent();
-        public SubmitEvent onEndEdit = new SubmitEvent();
         public Graphic placeholder;
         public Text textComponent;
-        public int characterLimit;
-        public ContentType contentType;
 
         public string text
         {
@@ -204,13 +187,11 @@ namespace UnityEngine.UI
     public class ScrollRect : UIBehaviour
     {
         public RectTransform content;
-        public RectTransform viewport;
         public bool horizontal, vertical = true;
         public float verticalNormalizedPosition = 1f;
         public float horizontalNormalizedPosition;
         public Vector2 normalizedPosition { get { return new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); } set { horizontalNormalizedPosition = value.x; verticalNormalizedPosition = value.y; } }
         public Vector2 velocity;
-        public void StopMovement() { velocity = Vector2.zero; }
     }
 
     public abstract class LayoutGroup : UIBehaviour
@@ -224,7 +205,6 @@ namespace UnityEngine.UI
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
-        public float spacing;
         public bool childControlHeight, childControlWidth, childForceExpandHeight, childForceExpandWidth;
     }
 
@@ -239,9 +219,6 @@ namespace UnityEngine.UI
 
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize = 0, ScaleWithScreenSize = 1, ConstantPhysicalSize = 2 }
-        public ScaleMode uiScaleMode;
-        public Vector2 referenceResolution = new Vector2(800, 600);
         public float matchWidthOrHeight;
     }
 
