@@ -15,7 +15,6 @@ namespace UnityEngine.Networking
     public class UnityWebRequestAsyncOperation : CustomYieldInstruction
     {
         internal bool done;
-        public bool isDone { get { return done; } }
         public override bool keepWaiting { get { return !done; } }
     }
 
