@@ -136,7 +136,7 @@ namespace Player
                 else if (c is InputField input) parts.Add("[" + input.text + "]");
                 else if (c is Toggle toggle) parts.Add(toggle.isOn ? "(on)" : "(off)");
                 else if (c is Button) parts.Add("<button>");
-                else if (c is MonoBehaviour mb && c.GetType().Assembly == typeof(GameManager).Assembly) parts.Add(c.GetType().Name);
+                else if (c is MonoBehaviour mb && c.GetType().Assembly == typeof(GameManager).Assembly && !(c is CustomizeUI) && !(c is LocalizedLabel)) parts.Add(c.GetType().Name);
             }
             int next = depth;
             if (parts.Count > 0)
