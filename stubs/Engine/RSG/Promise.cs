@@ -46,59 +46,38 @@ namespace RSG
             handlers.Clear();
         }
 
+        // Runs the handler that fits once the promise is settled (at once when it already is).
+        protected void Done(Action<PromisedT> onResolved, Action<Exception> onRejected)
+        {
+            if (CurState == PromiseState.Resolved) onResolved(value);
+            else if (CurState == PromiseState.Rejected) onRejected(error);
+            else handlers.Add(new KeyValuePair<Action<PromisedT>, Action<Exception>>(onResolved, onRejected));
+        }
+
         public IPromise Then(Action<PromisedT> onResolved)
         {
             var result = new Promise();
-            Action<PromisedT> resolved = v =>
-            {
-                try { onResolved(v); }
-                catch (Exception ex) { result.Reject(ex); return; }
-                result.Resolve();
-            };
-            if (CurState == PromiseState.Resolved) resolved(value);
-            else if (CurState == PromiseState.Rejected) result.Reject(error);
-            else handlers.Add(new KeyValuePair<Action<PromisedT>, Action<Exception>>(resolved, result.Reject));
+            Done(v => result.Settle(() => onResolved(v)), result.Reject);
             return result;
         }
     }
 
-    public class Promise : IPromise
+    public class Promise : Promise<object>, IPromise
     {
-        readonly List<KeyValuePair<Action, Action<Exception>>> handlers = new List<KeyValuePair<Action, Action<Exception>>>();
-        Exception error;
+        public void Resolve() { Resolve(null); }
 
-        PromiseState CurState;
-
-        public void Resolve()
+        // Resolves after the handler ran, or rejects with what it threw.
+        internal void Settle(Action handler)
         {
-            if (CurState != PromiseState.Pending) throw new InvalidOperationException("The promise is already " + CurState);
-            CurState = PromiseState.Resolved;
-            foreach (var h in handlers) h.Key();
-            handlers.Clear();
-        }
-
-        public void Reject(Exception ex)
-        {
-            if (CurState != PromiseState.Pending) throw new InvalidOperationException("The promise is already " + CurState);
-            error = ex;
-            CurState = PromiseState.Rejected;
-            if (handlers.Count == 0) Debug.LogException(ex);
-            foreach (var h in handlers) h.Value(ex);
-            handlers.Clear();
+            try { handler(); }
+            catch (Exception ex) { Reject(ex); return; }
+            Resolve();
         }
 
         public IPromise Catch(Action<Exception> onRejected)
         {
             var result = new Promise();
-            Action<Exception> rejected = e =>
-            {
-                try { onRejected(e); }
-                catch (Exception ex) { result.Reject(ex); return; }
-                result.Resolve();
-            };
-            if (CurState == PromiseState.Resolved) result.Resolve();
-            else if (CurState == PromiseState.Rejected) rejected(error);
-            else handlers.Add(new KeyValuePair<Action, Action<Exception>>(result.Resolve, rejected));
+            Done(v => result.Resolve(), e => result.Settle(() => onRejected(e)));
             return result;
         }
     }
