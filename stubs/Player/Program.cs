@@ -17,9 +17,9 @@ namespace Player
         {
             var config = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "config.json")));
             var api = new Uri((string)config["gameApi"]);
-            var server = new GameServer.Server(api.Port);
-            server.Start();
             string data = args.Length > 0 ? args[0] : Path.Combine(Directory.GetCurrentDirectory(), "player-data");
+            var server = new GameServer.Server(api.Port, Path.Combine(data, "server-state.json"));
+            server.Start();
             SceneBuilder.Build(data, api.ToString());
 
             Commands.Wait = seconds =>

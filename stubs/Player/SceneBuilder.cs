@@ -132,6 +132,14 @@ namespace Player
             foreach (var typer in Canvas.GetComponentsInChildren<TextTyper>(true))
                 typer.PrintCompleted.AddListener(gameplay.OnTypeTextCompleted);
 
+            // What the scene file holds hidden or off until the game shows it: the picture viewer, the chest notice, and
+            // the filters' image effects and blood sprite.
+            ((PicturePageScreen)singletons[typeof(PicturePageScreen)]).imageView.transform.parent.gameObject.SetActive(false);
+            ((ChapterScreen)singletons[typeof(ChapterScreen)]).chestAnimation.SetActive(false);
+            var view = (GameSceneView)singletons[typeof(GameSceneView)];
+            foreach (var curves in view.camera.GetComponents<UnityStandardAssets.ImageEffects.ColorCorrectionCurves>()) curves.enabled = false;
+            view.cameraGrayscale.enabled = view.cameraSepiaTone.enabled = view.cameraBlurOptimized.enabled = view.sprBlood.enabled = false;
+
             // Scene load: every object wakes (the gameplay screen last: its Awake uses the other panels), then the
             // screens hide until the game shows them.
             gameplay.transform.SetAsLastSibling();

@@ -35,29 +35,36 @@ namespace GameServer
             public List<int> Worn = new List<int>();
         }
 
-        private readonly List<User> users = new List<User>();
-        private readonly Dictionary<string, Tuple<User, DateTime>> tokens = new Dictionary<string, Tuple<User, DateTime>>();
-        private int lastUserId;
+        /// <summary>What the server keeps between starts: users, session tokens (user id, expiry) and the last user id.</summary>
+        private class State
+        {
+            public List<User> Users = new List<User>();
+            public Dictionary<string, Tuple<int, DateTime>> Tokens = new Dictionary<string, Tuple<int, DateTime>>();
+            public int LastUserId;
+        }
+
+        private State state = new State();
 
         private User FindUser(string token)
         {
-            Tuple<User, DateTime> t;
-            if (token == null || !tokens.TryGetValue(token, out t)) return null;
-            if (t.Item2 < DateTime.UtcNow || !users.Contains(t.Item1))
+            Tuple<int, DateTime> t;
+            if (token == null || !state.Tokens.TryGetValue(token, out t)) return null;
+            User u = state.Users.FirstOrDefault(x => x.Id == t.Item1);
+            if (t.Item2 < DateTime.UtcNow || u == null)
             {
-                tokens.Remove(token);
+                state.Tokens.Remove(token);
                 return null;
             }
-            return t.Item1;
+            return u;
         }
 
         private User NewUser(string adId)
         {
-            lastUserId++;
+            state.LastUserId++;
             var u = new User
             {
-                Id = lastUserId,
-                AvatarId = 1000 + lastUserId,
+                Id = state.LastUserId,
+                AvatarId = 1000 + state.LastUserId,
                 AdId = adId,
                 EnergyDaily = Int(config.SelectToken("game.ux.player.energy.daily")),
                 EnergyPremium = Int(config.SelectToken("game.ux.player.energy.start")),
@@ -65,7 +72,7 @@ namespace GameServer
                 ChapterId = Int(chapters[0]["id"]),
             };
             foreach (JToken item in dressup["avatar"]) u.Worn.Add((int)item);
-            users.Add(u);
+            state.Users.Add(u);
             return u;
         }
 
@@ -106,7 +113,7 @@ namespace GameServer
         private JToken SignIn(Call c, User u, string message)
         {
             string token = Guid.NewGuid().ToString("N");
-            tokens[token] = Tuple.Create(u, DateTime.UtcNow + TokenLifetime);
+            state.Tokens[token] = Tuple.Create(u.Id, DateTime.UtcNow + TokenLifetime);
             c.User = u;
             return new JObject
             {
@@ -127,7 +134,7 @@ namespace GameServer
 
         private User ByEmail(string email)
         {
-            return users.FirstOrDefault(u => u.Email != null && string.Equals(u.Email, email, StringComparison.OrdinalIgnoreCase));
+            return state.Users.FirstOrDefault(u => u.Email != null && string.Equals(u.Email, email, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>A guest signing up keeps the guest's avatar and progress.</summary>
@@ -176,7 +183,7 @@ namespace GameServer
             {
                 string fbId = c.Str("facebook_id"), email = c.Str("email");
                 if (string.IsNullOrEmpty(fbId)) throw new Fail("Facebook sign-in failed.");
-                User u = users.FirstOrDefault(x => x.FacebookId == fbId);
+                User u = state.Users.FirstOrDefault(x => x.FacebookId == fbId);
                 if (u == null && !string.IsNullOrEmpty(email)) u = ByEmail(email);
                 if (u == null)
                 {
@@ -198,7 +205,7 @@ namespace GameServer
 
             On("DELETE", "(users|avatars)/me", true, c =>
             {
-                users.Remove(c.User);
+                state.Users.Remove(c.User);
                 c.User = null;
                 return new JObject { ["message"] = "Your account is deleted." };
             });

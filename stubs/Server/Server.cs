@@ -1,5 +1,6 @@
 // Stands in for the game's server: a small HTTP server on 127.0.0.1 that answers the addresses RestApi
-// builds, from the JSON files in ServerData/ (copied from data/) and a little state per session token.
+// builds, from the JSON files in ServerData/ (copied from data/) and a little state per session token, kept in a
+// state file when one is given.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -20,6 +21,8 @@ namespace GameServer
         private static readonly byte[] BlankWav = Convert.FromBase64String("UklGRiQAAABXQVZFZm10IBAAAAABAAEAQB8AAIA+AAACABAAZGF0YQAAAAA=");
 
         private readonly string dataFolder;
+        private readonly string stateFile;
+        private string savedState;
         private readonly List<Route> routes = new List<Route>();
         private HttpListener listener;
 
@@ -27,11 +30,18 @@ namespace GameServer
 
         private string BaseUrl { get { return "http://127.0.0.1:" + Port + "/"; } }
 
-        /// <summary>Port 0 picks a free port on Start.</summary>
-        public Server(int port = 0)
+        /// <summary>Port 0 picks a free port on Start. The state is loaded from stateFile, if it exists, and written
+        /// back to it after each call that changes it.</summary>
+        public Server(int port = 0, string stateFile = null)
         {
             Port = port;
             dataFolder = Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "ServerData");
+            this.stateFile = stateFile;
+            if (stateFile != null && File.Exists(stateFile))
+            {
+                savedState = File.ReadAllText(stateFile);
+                state = JsonConvert.DeserializeObject<State>(savedState);
+            }
             LoadData();
             AddAccountRoutes();
             AddChapterRoutes();
@@ -142,6 +152,7 @@ namespace GameServer
                     reply = null;
                     status = 500;
                 }
+                Save();
                 bytes = reply == null ? null : Encoding.UTF8.GetBytes(reply.ToString(Formatting.None).Replace("\"~/", "\"" + BaseUrl));
             }
             if (bytes == null)
@@ -154,6 +165,15 @@ namespace GameServer
             ctx.Response.ContentLength64 = bytes.Length;
             ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
             ctx.Response.Close();
+        }
+
+        private void Save()
+        {
+            if (stateFile == null) return;
+            string json = JsonConvert.SerializeObject(state, Formatting.Indented);
+            if (json == savedState) return;
+            File.WriteAllText(stateFile, json);
+            savedState = json;
         }
 
         private JObject Dispatch(HttpListenerRequest req, string path)

@@ -20,7 +20,9 @@ namespace Game.Tests
             Assert.True(pictures["Winter in the cafe"].imgLock.gameObject.activeSelf);
             Assert.Equal(Color.black, pictures["Winter in the cafe"].imgGameBg.color);
 
+            Assert.False(PicturePageScreen.instance.imageView.gameObject.activeInHierarchy);
             game.Do("tap DisplayPicture.ImageViewClickEvent");
+            Assert.True(PicturePageScreen.instance.imageView.gameObject.activeInHierarchy);
             Assert.Equal("picture_ui_back_picture_first.png", PicturePageScreen.instance.imageView.sprite.texture.name);
         }
 

@@ -14,12 +14,13 @@ namespace Game.Tests
     public class GameDriver
     {
         static GameServer.Server server;
+        static readonly string StateFile = Path.Combine(Path.GetTempPath(), "game-tests", "server-" + Guid.NewGuid().ToString("N") + ".json");
         public readonly List<string> Log = new List<string>();
         public readonly string DataDir;
 
         public GameDriver(bool boot = true)
         {
-            if (server == null) { server = new GameServer.Server(0); server.Start(); }
+            if (server == null) { Directory.CreateDirectory(Path.GetDirectoryName(StateFile)); server = new GameServer.Server(0, StateFile); server.Start(); }
             DataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Application.logMessageReceived += (msg, stack, type) => Log.Add(msg);
             if (boot) Start();
@@ -64,5 +65,13 @@ namespace Game.Tests
         }
 
         public GameServer.Server Server { get { return server; } }
+
+        /// <summary>A new server stand-in on the same port and saved state, as a second start of the Player has.</summary>
+        public void RestartServer()
+        {
+            server.Stop();
+            server = new GameServer.Server(server.Port, StateFile);
+            server.Start();
+        }
     }
 }

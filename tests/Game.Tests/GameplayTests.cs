@@ -78,6 +78,7 @@ namespace Game.Tests
             Assert.Contains("slideInTopPanelText: \"1, The rain\"", screen);
             Assert.Contains("textNarrative: \"It starts to rain over the park.\"\n", screen);
             Assert.True(Weather("rain"));
+            Assert.False(GameSceneView.instance.cameraGrayscale.enabled || GameSceneView.instance.cameraSepiaTone.enabled);
 
             var gameplay = GamePlayScreen.instance;
             screen = Step(game, Chapter1[0]);

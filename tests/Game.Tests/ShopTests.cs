@@ -32,7 +32,7 @@ namespace Game.Tests
             string bank = game.Screen;
             Assert.Contains("txtName: \"10 energy\"", bank);
             Assert.Contains("txtName: \"120 energy\"", bank);
-            Assert.Matches("InAppPurchaseScreen: InAppPurchaseScreen\n(  .*\n)*  txtName: \"50 energy\"\n  txtAmount: \"50\"\n  txtBanner: \"\\+25\"", bank);
+            Assert.Matches("InAppPurchaseScreen: InAppPurchaseScreen\n(  .*\n)*  txtName: \"50 energy\"\n  txtAmount: \"50\"\n  txtPurchaseAmount: \"3,99 €\"\n  txtBanner: \"\\+25\"", bank);
 
             game.Do("tap DisplayInApp#2.InAppPurchaseClickEvent");
             Assert.True(Logged(game, "IAP: purchase of energy_120 sent to the store"));
@@ -103,6 +103,11 @@ namespace Game.Tests
             Assert.True(Logged(game, "interstitial shown"));
             game.Do("tap ChapterScreen.MenuButtonClickEvent");
             Assert.Contains("txtEnergyPremium: \"" + (2 + 1 + won) + "\"", game.Screen);
+
+            // With nothing ready, the next start's chapter list shows no chest notice.
+            game.Start();
+            Assert.Contains("\"Season 1\"", game.Screen);
+            Assert.False(ChapterScreen.instance.chestAnimation.activeSelf);
         }
 
         [Fact]

@@ -22,6 +22,7 @@ namespace Game.Tests
         {
             var game = new GameDriver();
             game.Do("tap TitleScreen.PlayClickEvent");
+            game.RestartServer();
             game.Start();
             Assert.DoesNotContain("TitleScreen", game.Screen);
             Assert.Contains("\"Season 1\"", game.Screen);

@@ -1,10 +1,13 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing, the interface before 4.6). There is no store here: it
-// initializes on the next frame with the products the game added (no store price), and every purchase comes
+// initializes on the next frame with the products the game added, priced from the settings file
+// Sdk/store-products.json beside the assemblies (a product not in it has no price), and every purchase comes
 // back unpaid (OnPurchaseFailed, PaymentDeclined) on the next frame. Only the tests may make it answer paid.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using Newtonsoft.Json.Linq;
 
 [assembly: InternalsVisibleTo("Game.Tests")]
 
@@ -46,8 +49,8 @@ namespace UnityEngine.Purchasing
 
     public class ProductMetadata
     {
-        public string localizedPriceString { get { return string.Empty; } }
-        public string isoCurrencyCode { get { return string.Empty; } }
+        public string localizedPriceString { get; internal set; }
+        public string isoCurrencyCode { get; internal set; }
     }
 
     public class Product
@@ -56,7 +59,11 @@ namespace UnityEngine.Purchasing
         public ProductMetadata metadata { get; private set; }
         public bool availableToPurchase { get { return true; } }
         public string receipt { get; internal set; }
-        internal Product(string id) { definition = new ProductDefinition(id); metadata = new ProductMetadata(); }
+        internal Product(string id, JToken price)
+        {
+            definition = new ProductDefinition(id);
+            metadata = new ProductMetadata { localizedPriceString = (string)price?["text"] ?? string.Empty, isoCurrencyCode = (string)price?["currency"] ?? string.Empty };
+        }
     }
 
     public class ProductCollection
@@ -98,6 +105,9 @@ namespace UnityEngine.Purchasing
         /// only the test assembly can set it.</summary>
         internal static bool storeAnswersPaid;
 
+        /// <summary>The stand-in's settings file: each product's currency code and price text.</summary>
+        static readonly string productsFile = Path.Combine(AppContext.BaseDirectory, "Sdk", "store-products.json");
+
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var ids = builder.ids.ToList();
@@ -119,7 +129,8 @@ namespace UnityEngine.Purchasing
             internal Store(IStoreListener listener, List<string> ids)
             {
                 this.listener = listener;
-                products = new ProductCollection(ids.Select(id => new Product(id)));
+                var prices = File.Exists(productsFile) ? JObject.Parse(File.ReadAllText(productsFile)) : new JObject();
+                products = new ProductCollection(ids.Select(id => new Product(id, prices[id])));
             }
 
             public void InitiatePurchase(Product product)
