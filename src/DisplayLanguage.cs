@@ -12,7 +12,7 @@ public class DisplayLanguage : MonoBehaviour
 	public void DisplayLanguageData (string name, ToggleGroup tglGroup) {
 		this.txtLangName.text = Utils.GetLanguageName (name);
 		tgl.group = tglGroup;
-		if (name == LangaugeList.defaultLang) {
+		if (name == Utils.GetLocaleCode()) {
 			tgl.isOn = true;
 		} else {
 			tgl.isOn = false;

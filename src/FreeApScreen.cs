@@ -769,6 +769,7 @@ public class FreeApScreen : MonoBehaviour
         {
             isCalendarChestLoaded = false;
             LoadCalendarChest();
+            LoadDailyReward();
         }
         else
         {

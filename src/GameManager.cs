@@ -76,6 +76,7 @@ public class GameManager : MonoBehaviour
         MediationManager.SharedInstance.RequestRewardedVideoLoad();
         AnalyticsManager.SharedInstance.Init();
         OneSignalManager.SharedInstance.Init();
+        FBManager.SharedInstance.Init();
     }
 
     public GameData getGameData()

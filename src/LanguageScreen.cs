@@ -107,6 +107,7 @@ public class LanguageScreen : MonoBehaviour
             
             GameManager.instance.SwitchTo(SceneList.GamePlayScene, 0, string.Empty, string.Empty);
             ResetData();
+            OnLoadGameData();
             EnableDisableObject(false);
         }
     }

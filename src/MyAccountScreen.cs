@@ -31,6 +31,7 @@ public class MyAccountScreen : MonoBehaviour
         instance = this;
         rectTransform = GetComponent<RectTransform>();
         ActionEvents.OnLoadGameData += OnLoadGameData;
+        ActionEvents.OnLanguageChanged += OnLoadGameData;
         ActionEvents.OnLogoutPlayer += OnLogoutPlayer;
         EnableDisableObject(false);
     }
@@ -66,17 +67,14 @@ public class MyAccountScreen : MonoBehaviour
             logoRatio.aspectRatio = (float)imgLogo.sprite.texture.width / imgLogo.sprite.texture.height;
         }
 
-        flag.sprite = Resources.Load<Sprite>("Flags/" + LangaugeList.defaultLang);
-        Language.text = Utils.GetLanguageName(LangaugeList.defaultLang);
+        flag.sprite = Resources.Load<Sprite>("Flags/" + Utils.GetLocaleCode());
+        Language.text = Utils.GetLanguageName(Utils.GetLocaleCode());
 
         rectTransform.anchoredPosition = hiddenPosition;
     }
 
     public void LoadUserName()
     {
-        if (!string.IsNullOrEmpty(GameManager.instance.getGameData().Username))
-            return;
-
         Assets.Scripts.Helpers.CSRequestHelper helper = new Assets.Scripts.Helpers.CSRequestHelper();
         helper.Uri = Assets.Scripts.Api.RestApi.getAPI_GetUserName(GameManager.instance.getGameData().GetAvatarId());
         helper.Method = "GET";
@@ -248,7 +246,7 @@ public class MyAccountScreen : MonoBehaviour
         GameManager.instance.getGameData().ResetPersistentUser(false);
         FBManager.SharedInstance.LogoutUser();
         ActionEvents.LogoutPlayer();
-        GameManager.instance.SwitchTo(1);
+        GameManager.instance.SwitchTo(GameManager.SceneType.splash);
     }
 
     #endregion
@@ -264,6 +262,7 @@ public class MyAccountScreen : MonoBehaviour
             V.y = infoHeight + 50;
             rt.sizeDelta = V;
         }
+        LoadUserName();
     }
 	
 	public void UpdateUserName(InputField inputField)

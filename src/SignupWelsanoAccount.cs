@@ -78,7 +78,7 @@ public class SignupWelsanoAccount : MonoBehaviour {
             LoginResponse.RootObject rootObject = JsonUtility.FromJson<LoginResponse.RootObject>(response);
 
             if (GameManager.instance.getGameData().SetLoggedState(rootObject)) {
-                GameManager.instance.getGameData().UpdateEnergyInfo(0, 0);
+                GameManager.instance.getGameData().UpdateEnergyInfo(rootObject.session.avatar.energy_daily, rootObject.session.avatar.energy_premium);
                 MyAccountScreen.instance.EnableDisableObject(true);
                 MyAccountScreen.instance.CustomInit();
                 EnableDisableObject(false);

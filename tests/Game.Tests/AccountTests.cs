@@ -30,6 +30,7 @@ namespace Game.Tests
         public void UserNameIsFreeFirstThenCostsTheServersPrice()
         {
             var game = MyAccount();
+            Assert.Contains("textChangeNameInformation: \"Choose your name for free.\"", game.Screen);
             foreach (string name in new[] { "Anna", "Bella", "Carla" })
             {
                 game.Do("set MyAccountScreen.inputFieldUserName " + name);
@@ -42,6 +43,9 @@ namespace Game.Tests
             game.Do("tap MyAccountScreen.CloseClickEvent");
             game.Do("tap ChapterScreen.SettingsButtonClickEvent");
             Assert.Contains("My account <i>(Bella)</i>", game.Screen);
+            game.Do("tap SettingsScreen.MyAccountClickEvent");
+            Assert.Contains("inputFieldUserName: [Bella]", game.Screen);
+            Assert.Contains("textChangeNameInformation: \"Changing your name costs 2 energy.\"", game.Screen);
         }
 
         [Fact]
@@ -67,6 +71,8 @@ namespace Game.Tests
             Assert.Contains("E-mail: <b>" + email + "</b>", game.Screen);
             Assert.Contains("deleteAccountAllGames", game.Screen);
             Assert.DoesNotContain("mergeAccountSection", game.Screen);
+            game.Do("tap MyAccountScreen.MenuButtonClickEvent");
+            Assert.Contains("txtEnergy: \"10/10\"", game.Screen);
 
             var other = MyAccount();
             other.Do("tap MyAccountScreen.DontHaveWelsanoClickEvent");
@@ -128,6 +134,15 @@ namespace Game.Tests
                 game.Do("tap PopupScreen.OkayClickEvent");
                 Assert.Contains("TitleScreen", game.Screen);
                 Assert.DoesNotContain("MyAccountScreen", game.Screen);
+
+                // The next player finds the languages and the FAQ again.
+                game.Do("tap TitleScreen.LanguageClickEvent");
+                Assert.Contains("\"Français\"", game.Screen);
+                game.Do("tap LanguageScreen.CancelClickEvent");
+                game.Do("tap TitleScreen.PlayClickEvent");
+                game.Do("tap ChapterScreen.SettingsButtonClickEvent");
+                game.Do("tap SettingsScreen.SupportClickEvent");
+                Assert.Contains("\"How do I get energy?\"", game.Screen);
             }
         }
 

@@ -59,6 +59,16 @@ namespace Game.Tests
             Assert.DoesNotContain("MyAccountScreen", game.Screen);
             Assert.DoesNotContain("LanguageScreen", game.Screen);
             Assert.Contains("\"Chapitre 1\"", game.Screen);
+
+            // The language in use shows on My account and is ticked on the list, which can switch back.
+            game.Do("tap ChapterScreen.SettingsButtonClickEvent");
+            game.Do("tap SettingsScreen.MyAccountClickEvent");
+            Assert.Contains("Language: \"Français\"", game.Screen);
+            game.Do("tap MyAccountScreen.ChangeLanguageClickEvent");
+            Assert.Contains("fr: (on)", game.Screen);
+            game.Do("set DisplayLanguage#1.tgl on");
+            game.Do("tap LanguageScreen.UpdateLanguageClickEvent");
+            Assert.Contains("\"Chapter 1\"", game.Screen);
         }
 
         static void RatePromptShownDaysAgo(int days)

@@ -168,6 +168,7 @@ namespace Game.Tests
             game.Do("tap PopupScreen.NoClickEvent");
             game.Run(2);
             Assert.Contains("amountText: \"x1\"", game.Screen);
+            Assert.Matches("dailyRewardTimerText: \"23:59:\\d\\d\"", game.Screen);
         }
 
         [Fact]

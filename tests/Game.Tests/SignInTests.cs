@@ -53,6 +53,12 @@ namespace Game.Tests
             Assert.Contains("\"You are signed in.\"", game.Screen);
             Assert.Contains("\"Season 1\"", game.Screen);
             Assert.DoesNotContain("TitleScreen", game.Screen);
+
+            // Logging out after a restart signs out of Facebook too.
+            game.Start();
+            game.Do("tap ChapterScreen.SettingsButtonClickEvent");
+            game.Do("tap SettingsScreen.LogoutClickEvent");
+            Assert.False(Facebook.Unity.FB.IsLoggedIn);
         }
 
         [Fact]
