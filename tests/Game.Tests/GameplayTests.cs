@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -6,6 +7,7 @@ using Assets.Scripts.Api;
 using Assets.Scripts.GamePlay;
 using Assets.Scripts.Helpers;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -101,6 +103,7 @@ namespace Game.Tests
             screen = Step(game, Chapter1[4]);
             Assert.Contains("textAskDialogInputPlaceholder: \"Type your name\"", screen);
             Assert.DoesNotContain("answerObjText", screen);
+            Assert.Equal(new[] { 1, 2, 3 }, Field<GamePlayScreenState>(gameplay, "prevState").answerTextsValue);
 
             game.Do("set GamePlayScreen.textAskDialogInputField Sam");
             screen = Step(game, Chapter1[5]);
@@ -136,11 +139,24 @@ namespace Game.Tests
         [Fact]
         public void ChapterTappedOnTheListIsPlayed()
         {
-            var game = GameDriver.Guest();
-            var screen = Step(game, "DisplayChapter#1.PlayButtonClickEvent");
-            Assert.DoesNotContain("ChapterScreen", screen);
-            Assert.Contains("textNarrative: \"It starts to rain over the park.\"", screen);
-            Assert.Contains("textNPCMiddle: \"Oh, you are here too!\"", Step(game, "GamePlayScreen.OnPointerClick"));
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("fr-FR"); // a device whose decimal separator is a comma
+            try
+            {
+                var game = GameDriver.Guest();
+                var screen = Step(game, "DisplayChapter#1.PlayButtonClickEvent");
+                Assert.DoesNotContain("ChapterScreen", screen);
+                Assert.Contains("textNarrative: \"It starts to rain over the park.\"", screen);
+                var hand = Field<Image>(TapAnimation.instance, "handMe").GetComponent<RectTransform>();
+                Assert.True(hand.gameObject.activeSelf);
+                game.Do("tap GamePlayScreen.OnPointerClick");
+                float handY = hand.anchoredPosition.y;
+                game.Run(0.5f);
+                Assert.Equal(handY, hand.anchoredPosition.y); // the hidden tap helper stops moving
+                game.Run(3.5f);
+                Assert.Contains("textNPCMiddle: \"Oh, you are here too!\"", game.Screen);
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         [Fact]
@@ -216,7 +232,7 @@ namespace Game.Tests
             Assert.DoesNotContain("GamePlayScreen", screen);
         }
 
-        // The server stand-in answers HTTP 500 to an answer number past int.
+        // The server stand-in answers HTTP 500 to an answer number past int; the callback never sees a failed answer.
         [Fact]
         public void FailedCallIsRetriedThenReportedThenOfferedAgain()
         {
@@ -229,12 +245,12 @@ namespace Game.Tests
             game.Run(1.5f);
             Assert.Equal(0, reports());
             game.Run(2f);
-            Assert.Equal(3, calls);
+            Assert.Equal(0, calls);
             Assert.Equal(1, reports());
             Assert.Contains("txtMessage: \"The connection failed. Try again?\"", game.Screen);
 
             game.Do("tap PopupScreen.OkayClickEvent");
-            Assert.Equal(4, calls);
+            Assert.Equal(0, calls);
             Assert.Equal(2, reports());
             Assert.Contains("txtMessage: \"The connection failed. Try again?\"", game.Screen);
         }

@@ -175,6 +175,9 @@ namespace DG.Tweening
             if (t.loops < 0 || !DOTweenComponent.Remove(t)) return;
             if (!t.TargetGone) t.Finish();
         }
+
+        /// <summary>Stops the tween where it is.</summary>
+        public static void Kill(this Tween t) { DOTweenComponent.Remove(t); }
     }
 
     public static class ShortcutExtensions

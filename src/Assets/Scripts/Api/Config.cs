@@ -93,10 +93,10 @@ namespace Assets.Scripts.Api
         public static float GetConfigNPCScaleFactor()
         {
             string npcScaleFactor = GetConfigString("npcScaleFactor");
-            // A missing or empty key means no scaling, 1.0; any other text must parse as a float
+            // A missing or empty key means no scaling, 1.0; any other text must parse as a float with a dot
             // or this throws.
             if (string.IsNullOrEmpty(npcScaleFactor)) return 1.0f;
-            return float.Parse(GetConfigString("npcScaleFactor"));
+            return float.Parse(GetConfigString("npcScaleFactor"), System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public static string GetConfigGameApiURL()

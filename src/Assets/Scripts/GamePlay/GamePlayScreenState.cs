@@ -200,8 +200,8 @@ namespace Assets.Scripts.GamePlay
             npcFace = string.Empty;
             npcZoom = false;
 
-            answerTexts.Clear();
-            answerTextsValue.Clear();
+            answerTexts = new List<string>();
+            answerTextsValue = new List<int>();
 
             weather.Clear();
             endOfChapter_Completed = false;

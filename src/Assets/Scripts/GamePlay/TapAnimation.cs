@@ -51,7 +51,7 @@ namespace Assets.Scripts.GamePlay
 		{
 			if (mySequence != null)
 			{
-				mySequence.Complete();
+				mySequence.Kill();
 			}
 		}
 	}

@@ -71,10 +71,10 @@ namespace Assets.Scripts.Helpers
                 }
 
                 // Parse server response and invoke OK call with selected return type
-                string strExc2 = ParseResponseWithCallback<T>(request, response, responseCallback);
+                string strExc2 = error == null && response.StatusCode == 200 ? ParseResponseWithCallback<T>(request, response, responseCallback) : null;
                 // A call counts as failed on a transport error, a non-200 status, or an exception
-                // while parsing or inside the callback. The callback runs before this check, so it
-                // can already have fired for a response that is then treated as failed.
+                // while parsing or inside the callback. Only a 200 response without error is parsed
+                // and handed to the callback.
                 if (error != null || response.StatusCode != 200 || strExc2 != null)
                 {
                     Debug.Log("error1=" + error);
@@ -91,7 +91,7 @@ namespace Assets.Scripts.Helpers
                     {
                             // Request the URL again.
                             Debug.Log("Retrying.. => "+request.Uri);
-                            SendGetCall(request, responseCallback, shouldShowLoading, shouldShowLoading);
+                            SendGetCall(request, responseCallback, shouldShowLoading, shouldBlockUiEvents);
                     });
                 }
             });
@@ -115,14 +115,14 @@ namespace Assets.Scripts.Helpers
                 }
 
                 // Parse server response and invoke OK call with selected return type
-                string strExc2 = ParseResponseWithCallback<T>(request, response, responseCallback);
+                string strExc2 = error == null && response.StatusCode == 200 ? ParseResponseWithCallback<T>(request, response, responseCallback) : null;
                 // Same failure, reporting and retry rules as the GET path.
                 if (error != null || response.StatusCode != 200 || strExc2 != null) {
                     if (request.retryCounter <= 0)
                         ErrorReporting.Send2(request, response.StatusCode, error?.ToString(), strExc2);
                     request.retryCounter = GameManager.instance.Response_ErrorRetry(request.retryCounter, () =>
                     {
-                        SendPostCall(request, responseCallback, shouldShowLoading, shouldShowLoading);
+                        SendPostCall(request, responseCallback, shouldShowLoading, shouldBlockUiEvents);
                     });
                 }
             });
@@ -146,14 +146,14 @@ namespace Assets.Scripts.Helpers
                 }
 
                 // Parse server response and invoke OK call with selected return type
-                string strExc2 = ParseResponseWithCallback<T>(request, response, responseCallback);
+                string strExc2 = error == null && response.StatusCode == 200 ? ParseResponseWithCallback<T>(request, response, responseCallback) : null;
                 // Same failure, reporting and retry rules as the GET path.
                 if (error != null || response.StatusCode != 200 || strExc2 != null) {
                     if (request.retryCounter <= 0)
                         ErrorReporting.Send2(request, response.StatusCode, error?.ToString(), strExc2);
                     request.retryCounter = GameManager.instance.Response_ErrorRetry(request.retryCounter, () =>
                     {
-                            SendPutCall(request, responseCallback, shouldShowLoading, shouldShowLoading);
+                            SendPutCall(request, responseCallback, shouldShowLoading, shouldBlockUiEvents);
                     });
                 }
             });
@@ -177,14 +177,14 @@ namespace Assets.Scripts.Helpers
                 }
 
                 // Parse server response and invoke OK call with selected return type
-                string strExc2 = ParseResponseWithCallback<T>(request, response, responseCallback);
+                string strExc2 = error == null && response.StatusCode == 200 ? ParseResponseWithCallback<T>(request, response, responseCallback) : null;
                 // Same failure, reporting and retry rules as the GET path.
                 if (error != null || response.StatusCode != 200 || strExc2 != null) {
                     if (request.retryCounter <= 0)
                         ErrorReporting.Send2(request, response.StatusCode, error?.ToString(), strExc2);
                     request.retryCounter = GameManager.instance.Response_ErrorRetry(request.retryCounter, () =>
                     {
-                            SendDeleteCall(request, responseCallback, shouldShowLoading, shouldShowLoading);
+                            SendDeleteCall(request, responseCallback, shouldShowLoading, shouldBlockUiEvents);
                     });
                 }
             });

@@ -65,11 +65,11 @@ namespace Assets.Scripts.Helpers
             {
                 if (res.x > res.y)
                 {
-                    rectTransform.localScale = new Vector2(landscapeScalingFactor, landscapeScalingFactor);
+                    rectTransform.localScale = new Vector3(landscapeScalingFactor, landscapeScalingFactor, 1f);
                 }
                 else
                 {
-                    rectTransform.localScale = new Vector2(1f, 1f);
+                    rectTransform.localScale = new Vector3(1f, 1f, 1f);
                 }
             }
 
