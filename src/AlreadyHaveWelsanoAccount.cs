@@ -129,6 +129,7 @@ public class AlreadyHaveWelsanoAccount : MonoBehaviour
     public void LoginWithFacebookClickEvent()
     {
         AudioManager.SharedInstance.PlayButtonClickedSound();
+        FBManager.SharedInstance.OnFacebookProfileLoaded -= LoginUserWithFB;
         FBManager.SharedInstance.OnFacebookProfileLoaded += LoginUserWithFB;
         FBManager.SharedInstance.LoginWithReadPerm();
     }

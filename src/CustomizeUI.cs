@@ -24,6 +24,11 @@ public class CustomizeUI : MonoBehaviour {
         ActionEvents.OnLoadGameData += OnLoadGameData;
     }
 
+    private void OnDestroy()
+    {
+        ActionEvents.OnLoadGameData -= OnLoadGameData;
+    }
+
     private void OnLoadGameData()
     {
         UpdateColors();

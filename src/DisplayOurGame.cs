@@ -56,7 +56,7 @@ public class DisplayOurGame : MonoBehaviour
 		var fn = "promote_ui_back_" + Path.GetFileName(this.imageUrl);
 		imgGameBg.sprite = AssetCache.instance.LoadSprite (fn);
 		if (imgGameBg.sprite != null) {
-			aspectRatio.aspectRatio = (float)imgGameBg.sprite.texture.height / imgGameBg.sprite.texture.width;
+			aspectRatio.aspectRatio = (float)imgGameBg.sprite.texture.width / imgGameBg.sprite.texture.height;
 		}
 
 		var ln = "promote_ui_logo_" + Path.GetFileName(this.logoUrl);

@@ -465,7 +465,8 @@ public class FreeApScreen : MonoBehaviour
                         MediationManager.SharedInstance.OnRewardedVideoWatchedCompletely += OnRewardedVideoForDailyRewardCompleted;
                         MediationManager.SharedInstance.OnRewardedVideoClosed += HandleOnRewardedVideoClosedDailyReward;
 
-                        MediationManager.SharedInstance.ShowRewardedVideo(GameManager.instance.getGameData().GetUserId().ToString(), "open_calendar_reward_chest");
+                        if (!MediationManager.SharedInstance.ShowRewardedVideo(GameManager.instance.getGameData().GetUserId().ToString(), "open_calendar_reward_chest"))
+                            HandleOnRewardedVideoClosedDailyReward();
                         AnalyticsManager.SharedInstance.TrackContentEvent("open_calendar_reward_chest", "[\"rewardVideo\":true]");
                         break;
                     case 0: // No
@@ -550,7 +551,8 @@ public class FreeApScreen : MonoBehaviour
                         MediationManager.SharedInstance.OnRewardedVideoWatchedCompletely += OnRewardedVideoForDailyRewardCompleted;
                         MediationManager.SharedInstance.OnRewardedVideoClosed += HandleOnRewardedVideoClosedDailyReward;
 
-                        MediationManager.SharedInstance.ShowRewardedVideo(GameManager.instance.getGameData().GetUserId().ToString(), "open_daily_reward_chest");
+                        if (!MediationManager.SharedInstance.ShowRewardedVideo(GameManager.instance.getGameData().GetUserId().ToString(), "open_daily_reward_chest"))
+                            HandleOnRewardedVideoClosedDailyReward();
                         AnalyticsManager.SharedInstance.TrackContentEvent("open_daily_reward_chest", "[\"rewardVideo\":true]");
                         break;
                     case 0: // No

@@ -701,7 +701,7 @@ public class GameSceneView : MonoBehaviour
                     }
                 }
 
-                if (currState.zoomed != -1 && prevState.zoomed != -1)
+                if (currState.zoomed == n && prevState.zoomed != -1)
                     ApplyZoomImmediately(n);
             }
         }

@@ -32,18 +32,18 @@ public class LanguageScreen : MonoBehaviour
 	void Awake ()
 	{
 		instance = this;
-        ActionEvents.OnLoadGameData += () =>
-        {
-            OnLoadGameData();
-        };
+        ActionEvents.OnLoadGameData += OnLoadGameData;
 
-        ActionEvents.OnLogoutPlayer += () =>
-        {
-            OnLogoutPlayer();
-        };
+        ActionEvents.OnLogoutPlayer += OnLogoutPlayer;
 
         EnableDisableObject(false);
 	}
+
+    void OnDestroy()
+    {
+        ActionEvents.OnLoadGameData -= OnLoadGameData;
+        ActionEvents.OnLogoutPlayer -= OnLogoutPlayer;
+    }
 
 	public void EnableDisableObject (bool value)
 	{

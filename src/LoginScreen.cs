@@ -126,6 +126,8 @@ public class LoginScreen : MonoBehaviour
     public void LoginWithFacebookClickEvent()
     {
         AudioManager.SharedInstance.PlayButtonClickedSound();
+        FBManager.SharedInstance.OnFacebookProfileLoaded -= LoginUserWithFB;
+        FBManager.SharedInstance.OnFacebookProfileError -= HandleOnFacebookProfileError;
         FBManager.SharedInstance.OnFacebookProfileLoaded += LoginUserWithFB;
         FBManager.SharedInstance.OnFacebookProfileError += HandleOnFacebookProfileError;
         FBManager.SharedInstance.LoginWithReadPerm();

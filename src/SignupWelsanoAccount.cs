@@ -93,6 +93,7 @@ public class SignupWelsanoAccount : MonoBehaviour {
 
     public void SignUpWithFacebookClickEvent() {
         AudioManager.SharedInstance.PlayButtonClickedSound();
+        ThirdParty.Facebook.FBManager.SharedInstance.OnFacebookProfileLoaded -= LoginUserWithFB;
         ThirdParty.Facebook.FBManager.SharedInstance.OnFacebookProfileLoaded += LoginUserWithFB;
         ThirdParty.Facebook.FBManager.SharedInstance.LoginWithReadPerm();
     }

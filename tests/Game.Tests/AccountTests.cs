@@ -87,7 +87,13 @@ namespace Game.Tests
         {
             var game = MyAccount();
             game.Do("tap MyAccountScreen.DontHaveWelsanoClickEvent");
+            string user = Facebook.Unity.FB.userFile;
+            Facebook.Unity.FB.userFile = user + ".missing"; // the user cancels the Facebook login, then tries again
             game.Do("tap SignupWelsanoAccount.SignUpWithFacebookClickEvent");
+            Facebook.Unity.FB.userFile = user;
+            Player.Commands.Run("tap SignupWelsanoAccount.SignUpWithFacebookClickEvent");
+            Assert.Single(ThirdParty.Facebook.FBManager.SharedInstance.OnFacebookProfileLoaded.GetInvocationList());
+            game.Run(2);
             Assert.Contains("Your account is registered.", game.Screen);
             Assert.Contains("\"Season 1\"", game.Screen);
             game.Do("tap PopupScreen.OkayClickEvent");

@@ -1,7 +1,9 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using ThirdParty.IAP;
+using ThirdParty.Mediation;
 using Xunit;
 
 namespace Game.Tests
@@ -162,6 +164,16 @@ namespace Game.Tests
             game.Do("tap MenuScreen.FreeApClickEvent");
             Assert.Contains("dailyRewardAmountText: \"10\"", game.Screen);
             Assert.Contains("dailyRewardTimerText: \"OPEN\"", game.Screen);
+
+            // With no video to show, the choice to watch one leaves nothing waiting for a video.
+            var mediation = MediationManager.SharedInstance;
+            var videos = ((ConfigBig.Mediation)typeof(MediationManager).GetField("mediationData", BindingFlags.Instance | BindingFlags.NonPublic)
+                .GetValue(mediation)).setup.rewardVideo;
+            videos.order.android.Clear();
+            videos.failback.android = null;
+            game.Do("tap FreeApScreen.OpenDailyEarningClickEvent");
+            game.Do("tap PopupScreen.OkayClickEvent");
+            Assert.Null(mediation.OnRewardedVideoWatchedCompletely);
 
             game.Do("tap FreeApScreen.OpenDailyEarningClickEvent");
             Assert.Contains("txtMessage: \"Watch a video to get more energy?\"", game.Screen);
