@@ -169,7 +169,7 @@ namespace ThirdParty.Mediation
             #region AdMob
             interstitialAdmob = new GoogleMobileAds.Api.InterstitialAd(admobPlacementId);
             AdRequest request = new AdRequest.Builder()
-                .AddExtra("npa", euConsent ? "1" : "0")
+                .AddExtra("npa", euConsent ? "0" : "1")
                 .Build();
             interstitialAdmob.OnAdClosed += HandleOnInterstitialClosed;
             interstitialAdmob.LoadAd(request);
@@ -229,7 +229,7 @@ namespace ThirdParty.Mediation
 
             #region AdMob
             AdRequest request = new AdRequest.Builder()
-                .AddExtra("npa", euConsent ? "1" : "0")
+                .AddExtra("npa", euConsent ? "0" : "1")
                 .Build();
             rewardBasedVideoAdmob.LoadAd(request, admobPlacementId);
             #endregion
@@ -620,7 +620,7 @@ namespace ThirdParty.Mediation
             {
                 provider = providerOrder[index];
             }
-            else
+            else if (index == providerOrder.Count)
             {
                 provider = mediationData.setup.nativeAd.failback.android;
                 isFailback = true;
@@ -681,7 +681,7 @@ namespace ThirdParty.Mediation
             adLoader.OnAdFailedToLoad += HandleUnifiedNativeAdFailed;
 
             AdRequest request = new AdRequest.Builder()
-                .AddExtra("npa", euConsent ? "1" : "0")
+                .AddExtra("npa", euConsent ? "0" : "1")
                 .Build();
             adLoader.LoadAd(request);
         }
@@ -696,7 +696,7 @@ namespace ThirdParty.Mediation
             {
                 provider = providerOrder[index];
             }
-            else
+            else if (index == providerOrder.Count)
             {
                 provider = mediationData.setup.banner.failback.android;
                 isFailback = true;
@@ -726,7 +726,7 @@ namespace ThirdParty.Mediation
                                 RecalculateBannerViewPosition();
                             };
                             AdRequest request = new AdRequest.Builder()
-                                .AddExtra("npa", euConsent ? "1" : "0")
+                                .AddExtra("npa", euConsent ? "0" : "1")
                                 .Build();
                             bannerView.LoadAd(request);
 
@@ -753,6 +753,7 @@ namespace ThirdParty.Mediation
                         };
                         bannerViewFAN.AdViewDidFailWithError = (error) =>
                         {
+                            bannerViewFAN.Dispose();
                             bannerViewFAN = null;
                             ShowBanner(++bannerIndex);
                         };
@@ -771,7 +772,7 @@ namespace ThirdParty.Mediation
         {
             if (bannerView != null)
                 bannerView.SetPosition((int)((Screen.currentResolution.width - bannerView.GetWidthInPixels())/2/(Screen.dpi/160)),
-                Screen.currentResolution.height - (int)bannerView.GetHeightInPixels());
+                (int)((Screen.currentResolution.height - bannerView.GetHeightInPixels())/(Screen.dpi/160)));
         }
 
         #region Event Handlers
@@ -822,7 +823,7 @@ namespace ThirdParty.Mediation
 
         private void HandleOnInterstitialClosed(object sender, System.EventArgs e)
         {
-            interstitialAdmob.OnAdClosed -= HandleOnInterstitialClosed;
+            ((GoogleMobileAds.Api.InterstitialAd)sender).OnAdClosed -= HandleOnInterstitialClosed;
             if (OnAdClosed != null) OnAdClosed.Invoke();
         }
 
@@ -877,6 +878,7 @@ namespace ThirdParty.Mediation
         private void OnAdmobBannerFailed(object sender, AdFailedToLoadEventArgs e)
         {
             bannerView.OnAdFailedToLoad -= OnAdmobBannerFailed;
+            bannerView.Destroy();
             bannerView = null;
 
             ShowBanner(++bannerIndex);

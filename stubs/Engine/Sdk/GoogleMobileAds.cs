@@ -1,6 +1,8 @@
 // Stand-in for the Google Mobile Ads plugin (pre-6.0 API with unified native ads). A load succeeds on the next
-// frame; a show reports on the next frame what the ad's user would cause: a rewarded video its reward, then
-// its close; an interstitial its close. The native ad carries a test ad's texts and blank images.
+// frame (a banner or native ad load fails when the tests ask for no fill); a show reports on the next frame what
+// the ad's user would cause: a rewarded video its reward, then its close; an interstitial its close. A banner
+// prints its request's extras and the position it is moved to. The native ad carries a test ad's texts and blank
+// images.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,6 +11,10 @@ namespace GoogleMobileAds.Api
 {
     public static class MobileAds
     {
+        /// <summary>Test switch: when true every banner and native ad load fails (no fill). Off by default; only the
+        /// test assembly can set it.</summary>
+        internal static bool noFill;
+
         public static void Initialize(string appId) { Debug.Log("AdMob: initialize " + appId); }
     }
 
@@ -17,6 +23,13 @@ namespace GoogleMobileAds.Api
         internal readonly Dictionary<string, string> extras;
 
         AdRequest(Dictionary<string, string> extras) { this.extras = extras; }
+
+        public override string ToString()
+        {
+            var parts = new List<string>();
+            foreach (var kv in extras) parts.Add(kv.Key + "=" + kv.Value);
+            return string.Join(", ", parts);
+        }
 
         public class Builder
         {
@@ -110,12 +123,18 @@ namespace GoogleMobileAds.Api
         // A loaded banner shows itself, as the plugin's banner does.
         public void LoadAd(AdRequest request)
         {
-            Loop.After(0f, () => { loaded = shown = true; Debug.Log("AdMob: banner shown " + adUnitId); OnAdLoaded?.Invoke(this, EventArgs.Empty); });
+            Debug.Log("AdMob: banner request " + adUnitId + " " + request);
+            Loop.After(0f, () =>
+            {
+                if (MobileAds.noFill) { Debug.Log("AdMob: banner failed to load " + adUnitId); OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs()); return; }
+                loaded = shown = true; Debug.Log("AdMob: banner shown " + adUnitId); OnAdLoaded?.Invoke(this, EventArgs.Empty);
+            });
         }
 
         public void Show() { if (loaded && !shown) { shown = true; Debug.Log("AdMob: banner shown " + adUnitId); } }
         public void Hide() { if (shown) { shown = false; Debug.Log("AdMob: banner hidden " + adUnitId); } }
-        public void SetPosition(int x, int y) { }
+        public void SetPosition(int x, int y) { Debug.Log("AdMob: banner moved to " + x + ", " + y); }
+        public void Destroy() { loaded = shown = false; }
         public float GetWidthInPixels() { return size.width * Screen.dpi / 160f; }
         public float GetHeightInPixels() { return size.height * Screen.dpi / 160f; }
     }
@@ -156,7 +175,11 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            Loop.After(0f, () => OnUnifiedNativeAdLoaded?.Invoke(this, new UnifiedNativeAdEventArgs { nativeAd = new UnifiedNativeAd() }));
+            Loop.After(0f, () =>
+            {
+                if (MobileAds.noFill) { Debug.Log("AdMob: native ad failed to load"); OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs()); return; }
+                OnUnifiedNativeAdLoaded?.Invoke(this, new UnifiedNativeAdEventArgs { nativeAd = new UnifiedNativeAd() });
+            });
         }
 
         public class Builder
