@@ -32,6 +32,12 @@ public class AlreadyHaveWelsanoAccount : MonoBehaviour
         EnableDisableObject(false);
     }
 
+    private void OnDestroy()
+    {
+        ActionEvents.OnLoadGameData -= OnLoadGameData;
+        ActionEvents.OnLogoutPlayer -= OnLogoutPlayer;
+    }
+
     public void EnableDisableObject(bool value)
     {
         this.gameObject.SetActive(value);

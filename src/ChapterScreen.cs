@@ -49,6 +49,13 @@ public class ChapterScreen : MonoBehaviour {
         EnableDisableObject(false);
     }
 
+    private void OnDestroy()
+    {
+        ActionEvents.OnLoadGameData -= OnLoadGameData;
+        ActionEvents.OnLogoutPlayer -= OnLogoutPlayer;
+        ActionEvents.OnChestRewardAvailable -= HandleOnChestRewardAvailable;
+    }
+
     private void OnEnable() {
         imgCharcterTopPanel.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(-155, 53, 0);
     }

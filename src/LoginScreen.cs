@@ -28,6 +28,11 @@ public class LoginScreen : MonoBehaviour
         EnableDisableObject(false);
     }
 
+    void OnDestroy()
+    {
+        ActionEvents.OnLoadGameData -= OnLoadGameData;
+    }
+
     void OnLoadGameData()
     {
         bg.sprite = Resources.Load<Sprite>("Default/homepage-background");

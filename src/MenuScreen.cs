@@ -42,6 +42,12 @@ public class MenuScreen : MonoBehaviour
         EnableDisableObject(false);
     }
 
+    void OnDestroy()
+    {
+        ActionEvents.OnLoadGameData -= OnLoadGameData;
+        ActionEvents.OnLogoutPlayer -= OnLogoutPlayer;
+    }
+
     public void EnableDisableObject(bool value)
     {
         gameObject.SetActive(value);
