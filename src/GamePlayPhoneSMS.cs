@@ -149,6 +149,7 @@ class GamePlayPhoneSMS : MonoBehaviour
         if (hidden)
         {
             hidden = false;
+            CancelInvoke("ClearMessagesContainer");
             if (npc_id == 0)
             {
                 _ShowPhoneInAnim();

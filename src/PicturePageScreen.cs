@@ -43,7 +43,7 @@ public class PicturePageScreen : MonoBehaviour {
     /// <summary>
     /// The loading panel is hidden before the response is parsed, so it closes on every response
     /// that reaches this callback. A logged-out response returns before the error check. Only a
-    /// clean response replaces the list and spawns items.
+    /// clean response replaces the list and the spawned items.
     /// </summary>
     void LoadPictureData()
     {
@@ -65,6 +65,7 @@ public class PicturePageScreen : MonoBehaviour {
 				GameManager.instance.Response_ShowErrors("getAPI_GetPictureList", data,true);
 				return;
 			}
+			ResetData();
 			pictureDataList = data.payload.items;
 			SpawnPictureData();
 		},true);

@@ -103,6 +103,7 @@ public class SupportScreen : MonoBehaviour
     }
 
     public void OpenSupportScreen() {
+        CancelInvoke("WaitAndDisable");
         EnableDisableObject(true);
         canvasGroup.alpha = 0;
         rectTransform.DOAnchorPosY(0, 0.3f).SetEase(Ease.InQuad);
