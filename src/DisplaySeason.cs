@@ -70,5 +70,6 @@ public class DisplaySeason : MonoBehaviour
             Spawner.Destroy(chaptersList[i]);
         }
         chaptersList.Clear();
+        hasCurrentChapter = false;
     }
 }

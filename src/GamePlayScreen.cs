@@ -804,7 +804,7 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
         ShowExtraEvents();
     }
 
-    private void ShowExtraEvents()
+    private void ShowExtraEvents(bool imageOnly = false)
     {
         if (prevState.events_hasSound && !currState.events_hasSound)
         {
@@ -821,7 +821,7 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
                 (bool success) => {
                     if (!success) {
                         GameManager.instance.Response_ErrorRetry(
-                            1, () => { ShowExtraEvents(); }
+                            1, () => { ShowExtraEvents(true); }
                         );
                         return;
                     }
@@ -839,12 +839,12 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
             );
         }
 
-        if (currState.events_hasVibrate)
+        if (currState.events_hasVibrate && !imageOnly)
         {
             VibrateByPlanEvent(currState.events_vibrationPlan);
         }
 
-        if (currState.events_hasSound)
+        if (currState.events_hasSound && !imageOnly)
         {
             string mediatUrl = currState.events_soundUrl;
             AssetCache.instance.EnqueueOneResAndWait(

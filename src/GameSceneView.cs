@@ -493,6 +493,11 @@ public class GameSceneView : MonoBehaviour
                     BlurTextureGen blurTextureGen = new BlurTextureGen();
                     Texture2D texBlurred = blurTextureGen.GenerateBlurredTexture(currState.spBackground.texture);
 
+                    if (sprBackgroundBlurred.sprite != null)
+                    {
+                        Destroy(sprBackgroundBlurred.sprite.texture);
+                        Destroy(sprBackgroundBlurred.sprite);
+                    }
                     sprBackgroundBlurred.sprite = Sprite.Create(texBlurred, new Rect(0, 0, texBlurred.width, texBlurred.height), new Vector2(0.5f, 0.5f), 100);
                     sprBackgroundBlurred.color = new Color(0, 0, 0, 0);
                 } else

@@ -82,7 +82,8 @@ public class GfxHelper : MonoBehaviour {
             Color wm_a = wm * wm.a;      // Pre-multiply
             Color bg_a = bg * bg.a;
             Color nc = wm_a + bg_a * (1 - wm.a);
-            nc /= alphaFinal;                // Unmultiply..
+            if (alphaFinal > 0f)
+                nc /= alphaFinal;                // Unmultiply..
             nc.a = alphaFinal;            // .. & adjust alpha
 
             nC[i] = nc;

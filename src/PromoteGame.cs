@@ -58,6 +58,13 @@ public class PromoteGame : MonoBehaviour {
         };
         ClientServerManager.SendServerCall<string>(_body, (response) => {
             PromoteWelsanoGames.RootObject data = JsonUtility.FromJson<PromoteWelsanoGames.RootObject>(response);
+            if (GameManager.instance.Response_IsLoggedOut(data))
+                return;
+            if (GameManager.instance.Response_HasErrors(data))
+            {
+                GameManager.instance.Response_ShowErrors(nameof(RestApi.getAPI_GetPromoteDetails), data);
+                return;
+            }
 
             txtButtonName.text = data.payload.item.button;
             imageUrl = data.payload.item.asset.src;

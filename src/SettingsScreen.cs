@@ -15,12 +15,13 @@ public class SettingsScreen : MonoBehaviour {
     [SerializeField] private Text menuItemMyAccounts;
     public Toggle musicToggle;
     public Toggle backgroundEffectToggle;
-    private Vector2 hiddenPosition = new Vector2(0, Screen.height);
+    private Vector2 hiddenPosition;
     private RectTransform canvas;
     public CanvasGroup canvasGroup;
 
     void Awake() {
         instance = this;
+        hiddenPosition = new Vector2(0, Screen.height);
         ActionEvents.OnLogoutPlayer += OnLogoutPlayer;
         ActionEvents.OnLoadGameData += OnLoadGameData;
         EnableDisableObject(false);
