@@ -15,7 +15,7 @@ public class OurGamesScreen : MonoBehaviour {
 	/// This is read once, when the component is created. A later change in screen height does not
 	/// move this off-screen spot.
 	/// </summary>
-	Vector2 hiddenPosition = new Vector2(0, -Screen.height);
+	Vector2 hiddenPosition;
 
     [SerializeField]
 	ScrollRectEx scroll;
@@ -28,6 +28,7 @@ public class OurGamesScreen : MonoBehaviour {
 	void Awake()
 	{
 		instance = this;
+		hiddenPosition = new Vector2(0, -Screen.height);
 		ActionEvents.OnLoadGameData += OnLoadGameData;
 		ActionEvents.OnLogoutPlayer += OnLogoutPlayer;
 		EnableDisableObject(false);

@@ -20,10 +20,11 @@ public class PicturePageScreen : MonoBehaviour {
 	public CanvasGroup canvasGroup;
 	public Image imageView;
 
-	private Vector2 hiddenPosition = new Vector2(0, -Screen.height);
+	private Vector2 hiddenPosition;
 	void Awake()
 	{
 		instance = this;
+		hiddenPosition = new Vector2(0, -Screen.height);
 		rectTransform = GetComponent<RectTransform>();
 		ActionEvents.OnLoadGameData += OnLoadGameData;
 		EnableDisableObject(false);
