@@ -62,7 +62,7 @@ public class PromoteGame : MonoBehaviour {
                 return;
             if (GameManager.instance.Response_HasErrors(data))
             {
-                GameManager.instance.Response_ShowErrors(nameof(RestApi.getAPI_GetPromoteDetails), data);
+                GameManager.instance.Response_ShowErrors("getAPI_GetPromoteDetails", data);
                 return;
             }
 
