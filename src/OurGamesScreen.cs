@@ -65,6 +65,7 @@ public class OurGamesScreen : MonoBehaviour {
 
 	public void OpenOurScreen()
 	{
+		CancelInvoke("WaitAndDisable");
 		canvasGroup.alpha = 0;
 		EnableDisableObject(true);
 		rectTransform.DOAnchorPosY(0, 0.5f).SetEase(Ease.InQuad);

@@ -103,6 +103,7 @@ public class PicturePageScreen : MonoBehaviour {
 	#region Click Events
 	public void OpenPictureScreen()
 	{
+		CancelInvoke("WaitAndDisable");
 		// The request starts before the screen is visible, so items can spawn while it is still
 		// fading in.
 		LoadPictureData();
