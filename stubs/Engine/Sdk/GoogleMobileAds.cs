@@ -5,6 +5,7 @@
 // images.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace GoogleMobileAds.Api
@@ -24,12 +25,7 @@ namespace GoogleMobileAds.Api
 
         AdRequest(Dictionary<string, string> extras) { this.extras = extras; }
 
-        public override string ToString()
-        {
-            var parts = new List<string>();
-            foreach (var kv in extras) parts.Add(kv.Key + "=" + kv.Value);
-            return string.Join(", ", parts);
-        }
+        public override string ToString() { return string.Join(", ", extras.Select(kv => kv.Key + "=" + kv.Value)); }
 
         public class Builder
         {
