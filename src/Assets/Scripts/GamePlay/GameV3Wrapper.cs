@@ -592,7 +592,7 @@ namespace Assets.Scripts.GamePlay
                 PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("ALERT_ERRORS_TITLE", false),
                     LocalizationManager.SharedInstance.GetValueForKey("OUT_OF_PA", false), new Action<int>((btnResult) =>
                 {
-                    GameManager.instance.SwitchTo(3, 0, string.Empty, string.Empty);
+                    GameManager.instance.SwitchTo(GameManager.SceneType.mainmenu);
                     if (btnResult == 1)
                     {
                         MenuScreen.instance.BankClickEvent();
