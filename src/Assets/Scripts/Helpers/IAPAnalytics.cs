@@ -33,11 +33,11 @@ namespace Assets.Scripts.Helpers
             }
 
             // Any platform other than "ios" is reported as "googleplay".
-            string it = "googleplay";
+            string provider = "googleplay";
             if (RestApi.getPlatform () == "ios") {
-                it = "applepay";
+                provider = "applepay";
             } else if (RestApi.getPlatform () == "android") {
-                it = "googleplay";
+                provider = "googleplay";
             }
 
             RequestHelper currentRequest = new RequestHelper
@@ -51,7 +51,7 @@ namespace Assets.Scripts.Helpers
                     ad_id = AdvertisingID.getAdvertisingID(),
                     product_id = productId, currency = pCurrency,
                     language = Utils.GetLocaleCode(), 
-                    provider = it,
+                    provider = provider,
                     purchase_id = GetPurchaseID (),
                     transaction_id = transactionId,
                     receipt = pReceipt
