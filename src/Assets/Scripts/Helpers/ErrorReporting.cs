@@ -96,11 +96,11 @@ namespace Assets.Scripts.Helpers
         /// <summary>
         /// Only a URL string is known here, so the message has no body or method.
         /// </summary>
-        public static void Send(string s, ResponseHelper response, string exceptionMessage)
+        public static void Send(string url, ResponseHelper response, string exceptionMessage)
         {
             // Error, send message to developers
             string detailedMessage = string.Empty;
-            detailedMessage += "URL: " + s + "\n";
+            detailedMessage += "URL: " + url + "\n";
             detailedMessage += "Resulting Exception: \n";
             detailedMessage += exceptionMessage + "\n";
             if (response != null)
