@@ -71,20 +71,20 @@ namespace Assets.Scripts.Helpers
                 }
 
                 // Parse server response and invoke OK call with selected return type
-                string strExc2 = error == null && response.StatusCode == 200 ? ParseResponseWithCallback<T>(request, response, responseCallback) : null;
+                string parseError = error == null && response.StatusCode == 200 ? ParseResponseWithCallback<T>(request, response, responseCallback) : null;
                 // A call counts as failed on a transport error, a non-200 status, or an exception
                 // while parsing or inside the callback. Only a 200 response without error is parsed
                 // and handed to the callback.
-                if (error != null || response.StatusCode != 200 || strExc2 != null)
+                if (error != null || response.StatusCode != 200 || parseError != null)
                 {
                     Debug.Log("error1=" + error);
-                    Debug.Log("error2=" + strExc2);
+                    Debug.Log("error2=" + parseError);
                     Debug.Log("statusCode=" + response.StatusCode);
 
                     // The report goes to the server only once retryCounter is at or below zero, so
                     // earlier failed attempts are logged but not reported.
                     if (request.retryCounter <= 0)
-                        ErrorReporting.Send2(request, response.StatusCode, error?.ToString(), strExc2);
+                        ErrorReporting.Send2(request, response.StatusCode, error?.ToString(), parseError);
                     // retryCounter is replaced by Response_ErrorRetry's return value. The lambda
                     // re-sends the same request object.
                     request.retryCounter = GameManager.instance.Response_ErrorRetry(request.retryCounter, () =>
@@ -115,11 +115,11 @@ namespace Assets.Scripts.Helpers
                 }
 
                 // Parse server response and invoke OK call with selected return type
-                string strExc2 = error == null && response.StatusCode == 200 ? ParseResponseWithCallback<T>(request, response, responseCallback) : null;
+                string parseError = error == null && response.StatusCode == 200 ? ParseResponseWithCallback<T>(request, response, responseCallback) : null;
                 // Same failure, reporting and retry rules as the GET path.
-                if (error != null || response.StatusCode != 200 || strExc2 != null) {
+                if (error != null || response.StatusCode != 200 || parseError != null) {
                     if (request.retryCounter <= 0)
-                        ErrorReporting.Send2(request, response.StatusCode, error?.ToString(), strExc2);
+                        ErrorReporting.Send2(request, response.StatusCode, error?.ToString(), parseError);
                     request.retryCounter = GameManager.instance.Response_ErrorRetry(request.retryCounter, () =>
                     {
                         SendPostCall(request, responseCallback, shouldShowLoading, shouldBlockUiEvents);
@@ -146,11 +146,11 @@ namespace Assets.Scripts.Helpers
                 }
 
                 // Parse server response and invoke OK call with selected return type
-                string strExc2 = error == null && response.StatusCode == 200 ? ParseResponseWithCallback<T>(request, response, responseCallback) : null;
+                string parseError = error == null && response.StatusCode == 200 ? ParseResponseWithCallback<T>(request, response, responseCallback) : null;
                 // Same failure, reporting and retry rules as the GET path.
-                if (error != null || response.StatusCode != 200 || strExc2 != null) {
+                if (error != null || response.StatusCode != 200 || parseError != null) {
                     if (request.retryCounter <= 0)
-                        ErrorReporting.Send2(request, response.StatusCode, error?.ToString(), strExc2);
+                        ErrorReporting.Send2(request, response.StatusCode, error?.ToString(), parseError);
                     request.retryCounter = GameManager.instance.Response_ErrorRetry(request.retryCounter, () =>
                     {
                             SendPutCall(request, responseCallback, shouldShowLoading, shouldBlockUiEvents);
@@ -177,11 +177,11 @@ namespace Assets.Scripts.Helpers
                 }
 
                 // Parse server response and invoke OK call with selected return type
-                string strExc2 = error == null && response.StatusCode == 200 ? ParseResponseWithCallback<T>(request, response, responseCallback) : null;
+                string parseError = error == null && response.StatusCode == 200 ? ParseResponseWithCallback<T>(request, response, responseCallback) : null;
                 // Same failure, reporting and retry rules as the GET path.
-                if (error != null || response.StatusCode != 200 || strExc2 != null) {
+                if (error != null || response.StatusCode != 200 || parseError != null) {
                     if (request.retryCounter <= 0)
-                        ErrorReporting.Send2(request, response.StatusCode, error?.ToString(), strExc2);
+                        ErrorReporting.Send2(request, response.StatusCode, error?.ToString(), parseError);
                     request.retryCounter = GameManager.instance.Response_ErrorRetry(request.retryCounter, () =>
                     {
                             SendDeleteCall(request, responseCallback, shouldShowLoading, shouldBlockUiEvents);
