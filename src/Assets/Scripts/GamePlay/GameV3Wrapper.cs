@@ -159,9 +159,7 @@ namespace Assets.Scripts.GamePlay
             {
                 if (ti[i] != null && ti[i].text != null)
                 {
-                    string txt = ti[i].text;
-                    txt = Utils.RemoveHTMLTagsFromText(txt);
-                    ti[i].text = txt;
+                    ti[i].text = Utils.RemoveHTMLTagsFromText(ti[i].text);
                 }
             }
             texts.a1 = ti[0];
@@ -459,10 +457,8 @@ namespace Assets.Scripts.GamePlay
 
         public override void SendInputString(string text, Action<GamePlayScreenState> OnAnswerReceived)
         {
-            string serializedPutData = String.Empty;
-            string justTextSerialized = String.Empty;
-            justTextSerialized = JsonConvert.SerializeObject(text, Newtonsoft.Json.Formatting.None);
-            serializedPutData = "{ \"inputs\": { \"1\": " + justTextSerialized + "} }";
+            string justTextSerialized = JsonConvert.SerializeObject(text, Newtonsoft.Json.Formatting.None);
+            string serializedPutData = "{ \"inputs\": { \"1\": " + justTextSerialized + "} }";
             _SendAnswer(1, serializedPutData, OnAnswerReceived);
         }
 
