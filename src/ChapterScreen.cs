@@ -196,7 +196,7 @@ public class ChapterScreen : MonoBehaviour {
 
     private void StartChapter()
     {
-        GameManager.instance.SwitchTo(10, currentChapterId, currentChapterData.slug, currentChapterData.title);
+        GameManager.instance.SwitchTo(GameState.BUILD, currentChapterId, currentChapterData.slug, currentChapterData.title);
         AudioManager.SharedInstance.PlayGamePlayMusic(true);
     }
 

@@ -51,13 +51,13 @@ public class EndOfChapter : MonoBehaviour
         AudioManager.SharedInstance.PlayButtonClickedSound();
         EnableDisable(false);
         // 1: the chapter list starts its current chapter, which the server has moved on to the next one.
-        GameManager.instance.SwitchTo(3, 1, string.Empty, string.Empty);
+        GameManager.instance.SwitchTo((int)GameManager.SceneType.mainmenu, 1, string.Empty, string.Empty);
     }
 
     public void ChaptersClickEvent()
     {
         AudioManager.SharedInstance.PlayButtonClickedSound();
         EnableDisable(false);
-        GameManager.instance.SwitchTo(3, 0, string.Empty, string.Empty);
+        GameManager.instance.SwitchTo(GameManager.SceneType.mainmenu);
     }
 }

@@ -1223,8 +1223,7 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
 
     public void BackEvent()
     {
-        GameManager.instance.SwitchTo(3, 0,
-            String.Empty, String.Empty);
+        GameManager.instance.SwitchTo(GameManager.SceneType.mainmenu);
         return;
     }
 
