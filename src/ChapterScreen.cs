@@ -111,24 +111,24 @@ public class ChapterScreen : MonoBehaviour {
 
         ClientServerManager.SendServerCall<string>(requestHelper, (string response) =>
         {
-            ChaptersGroupResponse.RootObject loginResponse = JsonUtility.FromJson<ChaptersGroupResponse.RootObject>(response);
+            ChaptersGroupResponse.RootObject chaptersResponse = JsonUtility.FromJson<ChaptersGroupResponse.RootObject>(response);
 
-            if (GameManager.instance.Response_IsLoggedOut(loginResponse))
+            if (GameManager.instance.Response_IsLoggedOut(chaptersResponse))
             {
                 return;
             }
-            if (GameManager.instance.Response_HasErrors(loginResponse))
+            if (GameManager.instance.Response_HasErrors(chaptersResponse))
             {
-                GameManager.instance.Response_ShowErrors("getAPI_GetChaptersGroupList", loginResponse);
+                GameManager.instance.Response_ShowErrors("getAPI_GetChaptersGroupList", chaptersResponse);
                 return;
             }
 
-            currentChapterId = loginResponse.payload.chapter.id;
-            itemsData = loginResponse.payload.items;
-            currentChapterData = loginResponse.payload.chapter;
+            currentChapterId = chaptersResponse.payload.chapter.id;
+            itemsData = chaptersResponse.payload.items;
+            currentChapterData = chaptersResponse.payload.chapter;
 
-            GameManager.instance.getGameData().UpdateEnergyInfo(loginResponse.session.avatar.energy_daily, loginResponse.session.avatar.energy_premium);
-            GameManager.instance.UpdateSessionAdsData(loginResponse.session.ads);
+            GameManager.instance.getGameData().UpdateEnergyInfo(chaptersResponse.session.avatar.energy_daily, chaptersResponse.session.avatar.energy_premium);
+            GameManager.instance.UpdateSessionAdsData(chaptersResponse.session.ads);
 
             //Check if we need to automatically start the chapter
             if (this.initParamAutostartChapter && !currentChapterData.completed)
@@ -137,7 +137,7 @@ public class ChapterScreen : MonoBehaviour {
             }
             else
             {
-				PromoteGame.instance.DisplayPromoteData(loginResponse.payload.promote);
+				PromoteGame.instance.DisplayPromoteData(chaptersResponse.payload.promote);
 				DisplayMiddlePanelData();
             }
 
@@ -204,16 +204,16 @@ public class ChapterScreen : MonoBehaviour {
     {
         for (int i = 0; i < itemsData.Count; i++)
         {
-            GameObject newChapterObject = Spawner.Spawn("SeasonData");
+            GameObject newSeasonObject = Spawner.Spawn("SeasonData");
 
-            DisplaySeason ds = newChapterObject.GetComponent<DisplaySeason>();
+            DisplaySeason ds = newSeasonObject.GetComponent<DisplaySeason>();
             ds.DisplaySeasonData(itemsData[i].groupName, itemsData[i].items);
 
-            newChapterObject.transform.SetParent(chapterObjectParent);
-            newChapterObject.transform.localScale = new Vector2(1, 1);
-            newChapterObject.transform.localPosition = Vector3.zero;
+            newSeasonObject.transform.SetParent(chapterObjectParent);
+            newSeasonObject.transform.localScale = new Vector2(1, 1);
+            newSeasonObject.transform.localPosition = Vector3.zero;
 
-            seasonsList.Add(newChapterObject);
+            seasonsList.Add(newSeasonObject);
         }
 
 		PromoteGame.instance.transform.SetSiblingIndex (1);

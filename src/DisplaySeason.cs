@@ -25,13 +25,13 @@ public class DisplaySeason : MonoBehaviour
 		int total = 0;
 		for (var i=0;i<chapters.Count;i++) {
 			
-			var temp = Spawner.Spawn ("Chapter");
-			temp.GetComponent<DisplayChapter> ().DisplayChapterData (i + 1, Resources.Load<Sprite> ("Default/chapter-background"), chapters [i]);
-			temp.transform.SetParent (chapterObjectParent);
-			temp.transform.localScale = new Vector2 (1f, 1f);
-			temp.transform.localPosition = Vector3.zero;
-			temp.transform.SetSiblingIndex (i);
-			chaptersList.Add (temp);
+			var chapterObject = Spawner.Spawn ("Chapter");
+			chapterObject.GetComponent<DisplayChapter> ().DisplayChapterData (i + 1, Resources.Load<Sprite> ("Default/chapter-background"), chapters [i]);
+			chapterObject.transform.SetParent (chapterObjectParent);
+			chapterObject.transform.localScale = new Vector2 (1f, 1f);
+			chapterObject.transform.localPosition = Vector3.zero;
+			chapterObject.transform.SetSiblingIndex (i);
+			chaptersList.Add (chapterObject);
 
 			if (ChapterScreen.instance.currentChapterData.id == chapters [i].id) {
 				index = i;
