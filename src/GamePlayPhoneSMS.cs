@@ -128,17 +128,17 @@ class GamePlayPhoneSMS : MonoBehaviour
           csRequest
           , new UnityAction<string>((response) => {
 
-              var r1 = JsonUtility.FromJson<ChapterSMSResponse.RootObject>(response);
-              if (GameManager.instance.Response_IsLoggedOut(r1))
+              var smsHistory = JsonUtility.FromJson<ChapterSMSResponse.RootObject>(response);
+              if (GameManager.instance.Response_IsLoggedOut(smsHistory))
               {
                   state_isWaitingForSMSHistory = false;
                   return;
               }
-              if (GameManager.instance.Response_HasErrors(r1))
+              if (GameManager.instance.Response_HasErrors(smsHistory))
               {
-                  GameManager.instance.Response_ShowErrors(nameof(RestApi.getAPI_chapterSMSList), r1, true);
+                  GameManager.instance.Response_ShowErrors(nameof(RestApi.getAPI_chapterSMSList), smsHistory, true);
               }
-              UpdatePhoneMessagesFromServer(r1);
+              UpdatePhoneMessagesFromServer(smsHistory);
               state_isWaitingForSMSHistory = false;
               _ShowPhoneInAnim();
           }), true, false
@@ -180,15 +180,15 @@ class GamePlayPhoneSMS : MonoBehaviour
         }
     }
 
-    public IEnumerator SetupNPC(GamePlayScreenState currState1)
+    public IEnumerator SetupNPC(GamePlayScreenState state)
     {
         yield return new WaitUntil(() => state_isWaitingForSMSHistory == false);
         
         GameObject view = Instantiate(incomingSMSView);
         SMSView smsView = view.GetComponent<SMSView>();
-        smsView.SetText(currState1.text);
-        smsView.SetHeaderText(currState1.npcHeaderText);
-        if ("male".Equals(currState1.gender))
+        smsView.SetText(state.text);
+        smsView.SetHeaderText(state.npcHeaderText);
+        if ("male".Equals(state.gender))
         {
             smsView.SetHeaderTextColor(Utils.Color(GameManager.instance.getGameData().GetTheme().gameplay_label_male_background_color));
         }

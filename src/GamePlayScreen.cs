@@ -367,13 +367,13 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
                 textureMerger.ApplyTexture(t);
             }
 
-            Texture2D t2 = textureMerger.Finish();
+            Texture2D avatarTexture = textureMerger.Finish();
             
             GameObject go = Spawner.Spawn("InGameAvatarElement2");
             go.transform.SetParent(avatarImageHolderOnScene.transform);
             go.transform.localPosition = new Vector3(0f, 0.5f + dressUpCurrent.payload.bottom / 10f, 1f);
-            Sprite s2 = Sprite.Create(t2, new Rect(0.0f, 0.0f, t2.width, t2.height), new Vector2(0.5f, 0.5f));
-            go.GetComponent<SpriteRenderer>().sprite = s2;
+            Sprite avatarSprite = Sprite.Create(avatarTexture, new Rect(0.0f, 0.0f, avatarTexture.width, avatarTexture.height), new Vector2(0.5f, 0.5f));
+            go.GetComponent<SpriteRenderer>().sprite = avatarSprite;
             go.GetComponent<SpriteRenderer>().sortingOrder = 1;//must show in front of all elements
             go.GetComponent<SpriteRenderer>().enabled = currState.sceneHasMe || currState.sceneHasMeThoughts;
             spawnAvatarObjects.Add(go);
@@ -586,10 +586,10 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
             else
             {
                 //change margin for bigger bocadillo
-                var ps1 = mePanelThoughtsText.transform.parent.GetComponent<VerticalLayoutGroup>();
-                ps1.padding.left = 20;
-                var ps2 = mePanelText.transform.parent.GetComponent<VerticalLayoutGroup>();
-                ps2.padding.left = 20; 
+                var thoughtsLayout = mePanelThoughtsText.transform.parent.GetComponent<VerticalLayoutGroup>();
+                thoughtsLayout.padding.left = 20;
+                var meLayout = mePanelText.transform.parent.GetComponent<VerticalLayoutGroup>();
+                meLayout.padding.left = 20; 
             }
         }
         }
