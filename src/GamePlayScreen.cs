@@ -829,7 +829,7 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
                     EnableDisableEventImage(true);
                     Sprite sprite = AssetCache.instance.LoadSprite(Utils.UrlAsKey(mediatUrl));
                     eventImageRatio.aspectRatio =
-                        (float)sprite.texture.width / (float)sprite.texture.height ;
+                        (float)sprite.texture.width / sprite.texture.height ;
                     this.eventImage.sprite = sprite;
                     Invoke("LaunchEventImageFrameAnim", 0.5f);
 

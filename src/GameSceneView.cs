@@ -479,9 +479,7 @@ public class GameSceneView : MonoBehaviour
                 sprBackground.sprite = currState.spBackground;
                 sprBackground.color = Color.white;
 
-                float s2 = 1035f / currState.spBackground.texture.height;
-
-                float s = s2;
+                float s = 1035f / currState.spBackground.texture.height;
 
                 imgBackground.transform.localScale = new Vector3(s, s, 1f);
 
