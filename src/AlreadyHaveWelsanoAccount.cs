@@ -208,7 +208,7 @@ public class AlreadyHaveWelsanoAccount : MonoBehaviour
                 GameManager.instance.getGameData().UpdateEnergyInfo(loginResponse.session.avatar.energy_daily, loginResponse.session.avatar.energy_premium);
                 GameManager.instance.UpdateSessionAdsData(loginResponse.session.ads);
 
-                GameManager.instance.SwitchTo(3);
+                GameManager.instance.SwitchTo(GameManager.SceneType.mainmenu);
                 this.EnableDisableObject(false);
             }
             else if (GameManager.instance.Response_HasErrors(loginResponse))
