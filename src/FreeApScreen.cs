@@ -461,7 +461,7 @@ public class FreeApScreen : MonoBehaviour
             {
                 switch (button)
                 {
-                    case 1: // Watch video
+                    case PopupScreen.DIALOG_OK: // Watch video
                         MediationManager.SharedInstance.OnRewardedVideoWatchedCompletely += OnRewardedVideoForDailyRewardCompleted;
                         MediationManager.SharedInstance.OnRewardedVideoClosed += HandleOnRewardedVideoClosedDailyReward;
 
@@ -469,7 +469,7 @@ public class FreeApScreen : MonoBehaviour
                             HandleOnRewardedVideoClosedDailyReward();
                         AnalyticsManager.SharedInstance.TrackContentEvent("open_calendar_reward_chest", "[\"rewardVideo\":true]");
                         break;
-                    case 0: // No
+                    case PopupScreen.DIALOG_NO: // No
 
                         _connectRewards(false);
                         AnalyticsManager.SharedInstance.TrackContentEvent("open_calendar_reward_chest", "[\"rewardVideo\":false]");
@@ -547,7 +547,7 @@ public class FreeApScreen : MonoBehaviour
             {
                 switch (button)
                 {
-                    case 1: // Watch video
+                    case PopupScreen.DIALOG_OK: // Watch video
                         MediationManager.SharedInstance.OnRewardedVideoWatchedCompletely += OnRewardedVideoForDailyRewardCompleted;
                         MediationManager.SharedInstance.OnRewardedVideoClosed += HandleOnRewardedVideoClosedDailyReward;
 
@@ -555,7 +555,7 @@ public class FreeApScreen : MonoBehaviour
                             HandleOnRewardedVideoClosedDailyReward();
                         AnalyticsManager.SharedInstance.TrackContentEvent("open_daily_reward_chest", "[\"rewardVideo\":true]");
                         break;
-                    case 0: // No
+                    case PopupScreen.DIALOG_NO: // No
                         _connectRewards(false);
                         AnalyticsManager.SharedInstance.TrackContentEvent("open_daily_reward_chest", "[\"rewardVideo\":false]");
                         break;
