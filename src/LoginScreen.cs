@@ -103,7 +103,7 @@ public class LoginScreen : MonoBehaviour
             LoginResponse.RootObject data = JsonUtility.FromJson<LoginResponse.RootObject>(response);
             if (GameManager.instance.getGameData().SetLoggedState(data))
             {
-                GameManager.instance.SwitchTo(3);
+                GameManager.instance.SwitchTo(GameManager.SceneType.mainmenu);
                 EnableDisableObject(false);
                 inputEmailAddress.text = string.Empty;
                 inputPassword.text = string.Empty;
@@ -188,7 +188,7 @@ public class LoginScreen : MonoBehaviour
             if (GameManager.instance.getGameData().SetLoggedState(data))
             {
                 // OK
-                GameManager.instance.SwitchTo(3);
+                GameManager.instance.SwitchTo(GameManager.SceneType.mainmenu);
                 EnableDisableObject(false);
                 PopupScreen.instance.DisplayPopupClickEvent(
                     LocalizationManager.SharedInstance.GetValueForKey("SIGN_IN"),
