@@ -78,11 +78,11 @@ public class LoginScreen : MonoBehaviour
         else
         {
             LoadingPanel.instance.EnableDisableObject(true, true);
-            _SignInWithWelsanoccount(_email, _pwd);
+            _SignInWithWelsanoAccount(_email, _pwd);
         }
     }
 
-    void _SignInWithWelsanoccount(string _email, string _pwd)
+    void _SignInWithWelsanoAccount(string _email, string _pwd)
     {
         CSRequestHelper helper = new CSRequestHelper();
         helper.Uri = Assets.Scripts.Api.RestApi.getAPI_welsanoUserLogin();
@@ -157,11 +157,11 @@ public class LoginScreen : MonoBehaviour
         _LoginUserWithFB(accToken, fbID, fbEmail, fbUsername);
     }
 
-    void HandleOnFacebookProfileError(int arg0)
+    void HandleOnFacebookProfileError(int errorCode)
     {
         FBManager.SharedInstance.OnFacebookProfileLoaded -= LoginUserWithFB;
         FBManager.SharedInstance.OnFacebookProfileError -= HandleOnFacebookProfileError;
-        Debug.Log("HandleOnFacebookProfileError = " + arg0);
+        Debug.Log("HandleOnFacebookProfileError = " + errorCode);
     }
 
     void _LoginUserWithFB(string accToken, string fbID, string fbEmail, string fbUsername)
