@@ -92,7 +92,7 @@ public class LanguageScreen : MonoBehaviour
     }
 
     //Apply the selected language and reload the game play scene
-    private void FinishChangingLanguage(bool b)
+    private void FinishChangingLanguage(bool closeMyAccount)
     {
         if (this.tglGroup.ActiveToggles() != null)
         {
@@ -103,7 +103,7 @@ public class LanguageScreen : MonoBehaviour
             }
             ActionEvents.LanguageChanged();
 
-            if (b) MyAccountScreen.instance.CloseFromLanguageScreen();
+            if (closeMyAccount) MyAccountScreen.instance.CloseFromLanguageScreen();
             
             GameManager.instance.SwitchTo(SceneList.GamePlayScene, 0, string.Empty, string.Empty);
             ResetData();
