@@ -49,13 +49,13 @@ public class PicturePageScreen : MonoBehaviour {
     void LoadPictureData()
     {
         LoadingPanel.instance.EnableDisableObject(true, false);
-        CSRequestHelper _body = new CSRequestHelper()
+        CSRequestHelper currentRequest = new CSRequestHelper()
 		{
 			Uri = RestApi.getAPI_GetPictureList(),
 			Method = "GET",
 			Headers = GameManager.instance.getGameData().buildAuthDict()
 		};
-		ClientServerManager.SendServerCall<string>(_body,(response)=>{
+		ClientServerManager.SendServerCall<string>(currentRequest,(response)=>{
 			LoadingPanel.instance.EnableDisableObject (false,false);
 			PicturePageResponse.RootObject data = JsonUtility.FromJson<PicturePageResponse.RootObject>(response);
 

@@ -50,13 +50,13 @@ public class PromoteGame : MonoBehaviour {
 
     void _GetPromoteDetails()
     {
-          CSRequestHelper _body = new CSRequestHelper()
+          CSRequestHelper currentRequest = new CSRequestHelper()
         {
             Uri = RestApi.getAPI_GetPromoteDetails(),
             Method = "GET",
             Headers = GameManager.instance.getGameData().buildAuthDict()
         };
-        ClientServerManager.SendServerCall<string>(_body, (response) => {
+        ClientServerManager.SendServerCall<string>(currentRequest, (response) => {
             PromoteWelsanoGames.RootObject data = JsonUtility.FromJson<PromoteWelsanoGames.RootObject>(response);
             if (GameManager.instance.Response_IsLoggedOut(data))
                 return;

@@ -61,7 +61,7 @@ public class RecoverPasswordScreen : MonoBehaviour {
 
 	void _RecoverPassword(string _email)
 	{
-		CSRequestHelper _body = new CSRequestHelper () {
+		CSRequestHelper currentRequest = new CSRequestHelper () {
 			Uri = RestApi.getAPI_recoverPassword(),
 			Method = "POST",
 			Headers = GameManager.instance.getGameData().buildAuthDict(),
@@ -69,7 +69,7 @@ public class RecoverPasswordScreen : MonoBehaviour {
 				email = _email
 			}
 		};
-        ClientServerManager.SendServerCall<string>(_body, (response) => {
+        ClientServerManager.SendServerCall<string>(currentRequest, (response) => {
 
 
             RecoverPasswordResponse.RootObject data = JsonUtility.FromJson<RecoverPasswordResponse.RootObject>(response);
