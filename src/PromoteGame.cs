@@ -22,7 +22,7 @@ public class PromoteGame : MonoBehaviour {
 	string url;
 	string imageUrl;
 	string logoUrl;
-	string name;
+	string gameName;
 	void Awake ()
 	{
 		instance = this;
@@ -88,8 +88,8 @@ public class PromoteGame : MonoBehaviour {
 		txtButtonName.text = promoteData.item.button;
 		imageUrl = promoteData.item.asset.src;
 		logoUrl = promoteData.item.logo;
-		// Only this overload sets name, so the analytics event sends whatever name was set last.
-		name = promoteData.item.name;
+		// Only this overload sets gameName, so the analytics event sends whatever name was set last.
+		gameName = promoteData.item.name;
 		url = promoteData.item.store.android;
 		_DownloadPromoteImage();
 	}
@@ -149,7 +149,7 @@ public class PromoteGame : MonoBehaviour {
 	#region Click Event
 	public void DicoverButtonClickEvent()
 	{
-		ThirdParty.Analytics.AnalyticsManager.SharedInstance.TrackContentEvent("tap_promote",name);
+		ThirdParty.Analytics.AnalyticsManager.SharedInstance.TrackContentEvent("tap_promote",gameName);
 		Application.OpenURL(url);
 	}
 	#endregion
