@@ -132,8 +132,8 @@ public class PromoteGame : MonoBehaviour {
 				aspectRatio.aspectRatio = (float)imgBg.sprite.texture.width / imgBg.sprite.texture.height;
 			}
 
-			string _promoteSpritePath1 =  "promote_ui_logo_" + Path.GetFileName(logoUrl);
-			imgGameLogo.sprite = AssetCache.instance.LoadSprite(_promoteSpritePath1);
+			string _promoteLogoSpritePath =  "promote_ui_logo_" + Path.GetFileName(logoUrl);
+			imgGameLogo.sprite = AssetCache.instance.LoadSprite(_promoteLogoSpritePath);
 
 			if (imgGameLogo.sprite != null)
 			{
