@@ -31,7 +31,7 @@ public class SignupWelsanoAccount : MonoBehaviour {
         bg.sprite = Resources.Load<Sprite>("Default/homepage-background");
         imgLogo.sprite = Resources.Load<Sprite>("Default/logo");
         if (imgLogo.sprite != null) {
-            imgLogo.GetComponent<AspectRatioFitter>().aspectRatio = (float)imgLogo.sprite.texture.width / (float)imgLogo.sprite.texture.height;
+            imgLogo.GetComponent<AspectRatioFitter>().aspectRatio = (float)imgLogo.sprite.texture.width / imgLogo.sprite.texture.height;
         }
         startingPos = -ChapterScreen.canvas.rect.height;
         transform.localPosition = new Vector2(0, startingPos);

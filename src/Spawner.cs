@@ -45,7 +45,7 @@ public class Spawner : MonoBehaviour {
         // removes such objects with Object.Destroy because they are not in the table.
         if (cache == null)
         {
-            return (GameObject)Instantiate(prefab, position, rotation);
+            return Instantiate(prefab, position, rotation);
         }
         else
         {

@@ -34,7 +34,7 @@ public class SupportScreen : MonoBehaviour
         bg.sprite = Resources.Load<Sprite>("Default/homepage-background");
         imgLogo.sprite = Resources.Load<Sprite>("Default/logo");
         if (imgLogo.sprite != null) {
-            logoRatio.aspectRatio = (float)imgLogo.sprite.texture.width / (float)imgLogo.sprite.texture.height;
+            logoRatio.aspectRatio = (float)imgLogo.sprite.texture.width / imgLogo.sprite.texture.height;
         }
         rectTransform.anchoredPosition = hiddenPosition;
         LoadFAQQuestions();
