@@ -55,7 +55,7 @@ public class LocalizationManager : MonoBehaviour
     private Dictionary<string, string> GetDictionaryJSON(String lang_code)
     {
         TextAsset file = Resources.Load<TextAsset>("Languages/" + lang_code);
-        return JsonConvert.DeserializeObject<Dictionary<string, string>>(file.text);;
+        return JsonConvert.DeserializeObject<Dictionary<string, string>>(file.text);
     }
 
     public string GetValueForKey(string key, bool shouldCapitalize = false)
