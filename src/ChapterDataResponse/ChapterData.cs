@@ -239,8 +239,7 @@ namespace ChapterDataResponse
 
 		public string serialize()
 		{
-			string result = string.Empty;
-			return result;
+			return string.Empty;
 		}
 	}
 
