@@ -38,9 +38,9 @@ namespace ThirdParty.Analytics.AdjustSDK
         public void Init()
         {
             string appToken = GameManager.instance.getGameData().GetBigConfig().payload.game.plugins.adjust.appToken;
-            AdjustEnvironment AdjustConfig = Config.IS_DEV_MODE ? AdjustEnvironment.Sandbox : AdjustEnvironment.Production;
+            AdjustEnvironment environment = Config.IS_DEV_MODE ? AdjustEnvironment.Sandbox : AdjustEnvironment.Production;
             AdjustLogLevel logLevel = Config.IS_DEV_MODE ? AdjustLogLevel.Verbose : AdjustLogLevel.Error;
-            com.adjust.sdk.AdjustConfig config = new com.adjust.sdk.AdjustConfig(appToken, AdjustConfig);
+            AdjustConfig config = new AdjustConfig(appToken, environment);
             config.setLogLevel(logLevel);
             config.setLogDelegate(msg => Debug.Log(msg));
             Adjust.start(config);
