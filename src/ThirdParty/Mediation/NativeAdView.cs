@@ -19,8 +19,8 @@ namespace ThirdParty.Mediation
 
             // When no native ad can be requested, the panel hides itself; that also runs OnDisable
             // and drops both handlers.
-            var isAdLoaded = MediationManager.SharedInstance.RequestNativeAdLoad(fan.gameObject);
-            if (!isAdLoaded)
+            var isAdRequested = MediationManager.SharedInstance.RequestNativeAdLoad(fan.gameObject);
+            if (!isAdRequested)
             {
                 gameObject.SetActive(false);
             }
@@ -49,7 +49,7 @@ namespace ThirdParty.Mediation
             admob.EnableDisableAdClicks(value);
         }
 
-        private void SharedInstance_OnNativeAdLoadedAdmob(UnifiedNativeAd arg0)
+        private void SharedInstance_OnNativeAdLoadedAdmob(UnifiedNativeAd nativeAd)
         {
             // The AdMob layout is 910x360; the Audience Network layout is 610 high to fit its
             // media view.
@@ -58,21 +58,21 @@ namespace ThirdParty.Mediation
 
             fan.gameObject.SetActive(value: false);
             admob.gameObject.SetActive(value: true);
-            admob.Init(arg0);
+            admob.Init(nativeAd);
 
             // Runs after the chosen child is activated, because GetComponentsInChildren skips
             // inactive objects and would miss its CustomizeUI parts.
             UpdateNativeAdColors();
         }
 
-        private void SharedInstance_OnNativeAdLoadedFAN(NativeAd arg0)
+        private void SharedInstance_OnNativeAdLoadedFAN(NativeAd nativeAd)
         {
             gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(x: 910f, y: 610f);
             loading.SetActive(value: false);
 
             admob.gameObject.SetActive(value: false);
             fan.gameObject.SetActive(value: true);
-            fan.Init(arg0);
+            fan.Init(nativeAd);
 
             UpdateNativeAdColors();
         }
