@@ -220,7 +220,7 @@ public class FreeApScreen : MonoBehaviour
 
         if (bg.sprite != null)
         {
-            bgRatio.aspectRatio = (float)bg.sprite.texture.width / (float)bg.sprite.texture.height;
+            bgRatio.aspectRatio = (float)bg.sprite.texture.width / bg.sprite.texture.height;
         }
 
         imgCharcter.sprite = Resources.Load<Sprite>("Default/npc-default");
@@ -229,7 +229,7 @@ public class FreeApScreen : MonoBehaviour
         calendarBg.sprite = bg.sprite;
         if (calendarBg.sprite != null)
         {
-            calendarBg.GetComponent<AspectRatioFitter>().aspectRatio = (float)calendarBg.sprite.texture.width / (float)calendarBg.sprite.texture.height;
+            calendarBg.GetComponent<AspectRatioFitter>().aspectRatio = (float)calendarBg.sprite.texture.width / calendarBg.sprite.texture.height;
         }
 
         rectTransform.anchoredPosition = hiddenPosition;

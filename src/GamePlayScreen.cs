@@ -183,7 +183,7 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
 
     public static bool isOpenChildObject = false;
 
-    public void CustomInit(int chapterIndex, string sTitle1, string sTitle2)
+    public void CustomInit(int chapterIndex, string slug, string title)
     {
         GameManager.SetRotationAuto();
 
@@ -230,7 +230,7 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
         CancelInvoke("OnTopScreenClicked");
         //animation
         slideInTopPanel.anchoredPosition = new Vector2(0f, 100f);
-        slideInTopPanelText.text = sTitle1 + ", " + sTitle2;
+        slideInTopPanelText.text = slug + ", " + title;
         slideInBottomDressUpButton.anchoredPosition = new Vector2(0f, -140f);
         OnTopScreenClicked();
 
